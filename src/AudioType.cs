@@ -1,0 +1,9 @@
+/// <summary>
+/// Play category of a sound. Free is 0, the default.
+/// </summary>
+public enum AudioType {
+	Free,
+	Background,
+	Effect,
+	Voice,
+}

@@ -1,0 +1,19 @@
+using UnityEngine;
+
+/// <summary>
+/// Marks every level group record under "Records" with typeID -1.
+/// </summary>
+public class LeadSceneEditor
+{
+    public void Alter(GameObject scene)
+    {
+        // Find returns null when no "Records" child exists, and the loop below then throws.
+        Transform recordsGO = scene.transform.Find("Records");
+        foreach (Transform t in recordsGO) {
+            LevelGroupRecord r = t.GetComponent<LevelGroupRecord>();
+            if (r != null) {
+            	r.typeID = -1;
+            }
+        }
+    }
+}

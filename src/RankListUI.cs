@@ -1,0 +1,67 @@
+using UnityEngine;
+using System.Collections;
+
+public class RankListUI : MonoBehaviour
+{
+	public BGMPlayer bgm;
+	public UIButton backButton;
+	public UIButton startButton;
+	public UIRankList rankList;
+	public GameObject waiting;
+
+	void Start()
+	{
+		Main.Instance.Init();
+
+		backButton.onClick += OnBackButton;
+		startButton.onClick += OnStartButton;
+		
+		StartLoadRankList();
+	}
+
+	void OnBackButton(object sender, object args)
+	{
+		StartCoroutine(AudioFadeOut(() => {
+			Main.Instance.GotoMainUI();
+		}));
+	}
+
+	void OnStartButton(object sender, object args)
+	{
+		StartCoroutine(AudioFadeOut(() => {
+			Main.Instance.GotoMainScene();
+		}));
+	}
+
+	IEnumerator AudioFadeOut(System.Action action)
+	{
+		bgm.Stop();
+		
+		while(bgm.isFading)
+		{
+			yield return null;
+		}
+
+		action();
+	}
+
+	void StartLoadRankList()
+	{
+		waiting.SetActive(true);
+		NetData.Instance.GetRankList(OnLoadComplete);
+	}
+
+	void OnLoadComplete(System.Collections.Generic.List<UIRankList.Entry> list, int last, NetData.Response response)
+	{
+		waiting.SetActive(false);
+
+		if(response.success)
+		{
+			rankList.Init(list, last);
+		}
+		else
+		{
+			Debug.Log(response.errorMessage);
+		}
+	}
+}
