@@ -173,11 +173,10 @@ public class MainScene : MonoBehaviour {
 	bool reliveAsked;
 
 	void DoRelive () {
-		Umeng.GA.Use ("whistles", sceneData.reliveCount+1, 0);
+		int cost = CalcWhistleCount (sceneData.reliveCount);
+		Umeng.GA.Use ("whistles", cost, 0);
 
-		// The same amount as CalcWhistleCount for the first two relives; from the third they
-		// differ (3 here against 4).
-		gameData.whistles -= sceneData.reliveCount + 1;
+		gameData.whistles -= cost;
 
 		sceneData.isRelived = true;
 		Release ();

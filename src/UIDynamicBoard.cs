@@ -128,7 +128,7 @@ public class UIDynamicBoard : UIWidget
 
         // Sprite rects are stored in pixels or in UV space depending on the atlas; both forms are
         // derived so either works.
-        if (atlas.coordinates == UIAtlas.Coordinates.Pixels)
+        if (atlas.coordinates == Coordinates.Pixels)
         {
             outer = s.outer;
             uv = UITools.ConvertToTexCoords(outer, atlas.width, atlas.height);

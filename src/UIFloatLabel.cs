@@ -1,4 +1,5 @@
 using UnityEngine;
+using Pixel2D;
 
 /// <summary>
 /// 浮点数为obj的标签。
