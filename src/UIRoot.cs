@@ -113,7 +113,7 @@ public class UIRoot : MonoBehaviour {
 
 	void Update()
 	{
-		foreach(UIComponent c in mComponents) {
+		foreach(UIComponent c in mComponents.ToArray()) {
 			if(!c.actived) {
 				continue;
 			}
@@ -121,7 +121,7 @@ public class UIRoot : MonoBehaviour {
 				c.UIUpdate();
 			}
 		}
-		foreach(UIWidget c in mWidgets) {
+		foreach(UIWidget c in mWidgets.ToArray()) {
 			if(!c.actived) {
 				continue;
 			}

@@ -98,13 +98,13 @@ public class UISpriteAnimation : MonoBehaviour
 		if (isPlaying)
 		{
 			float curTime = Time.time;
-			if (curTime - startTime > clipLength)
+			if (curTime - startTime >= clipLength)
 			{
 				if (isLoop)
 				{
 					// Advances startTime by whole clip lengths so a long frame hitch keeps the
 					// loop phase instead of restarting at the first frame.
-					while (curTime - startTime > clipLength)
+					while (curTime - startTime >= clipLength)
 					{
 						startTime += clipLength;
 					}

@@ -66,9 +66,8 @@ public class UIStandardEventGenerator : UIComponent, UIEventGenerator
 	{
         uiCamera = GetComponent<UICamera>();
 		hasUpdate = true;
-		// Touch handling is on from init, so ProcessMouse runs only if isTouch is changed
-		// elsewhere in this class.
-		isTouch = true;
+		// Touches on the device, the mouse elsewhere (as Main picks the input system).
+		isTouch = Application.platform == RuntimePlatform.Android;
     }
 
 	#endregion Initialize

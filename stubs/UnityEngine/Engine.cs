@@ -140,10 +140,11 @@ namespace UnityEngine
 			c.gameObject.components.Remove(c);
 		}
 
+		// As in Unity, a behaviour enabled during the pass waits for the next one; one disabled is skipped.
 		static void CallAll(Func<Messages.Info, MethodInfo> pick)
 		{
-			foreach (var mb in behaviours.ToArray()) {
-				if (mb.destroyed || !mb.started || !mb.live) continue;
+			foreach (var mb in behaviours.FindAll(b => !b.destroyed && b.started && b.live)) {
+				if (mb.destroyed || !mb.live) continue;
 				var m = pick(Msgs(mb));
 				if (m != null) Messages.Call(mb, m);
 			}
@@ -177,10 +178,11 @@ namespace UnityEngine
 			realtime += unscaledDelta;
 			Input.BeginFrame();
 
-			RunStarts();
-
+			// Actions posted during this frame, Start included, wait for the next one.
 			var acts = posted.ToArray();
 			posted.Clear();
+			RunStarts();
+
 			foreach (var a in acts) {
 				try { a(); } catch (Exception e) { Debug.LogException(e); }
 			}

@@ -46,7 +46,7 @@ namespace UnityEngine
 			}
 			return cond();
 		}
-		// Runs the action at the start of the next frame (after Start calls).
+		// Runs the action in the next frame (after its Start calls).
 		public static void Post(Action a) { Engine.posted.Add(a); }
 
 		// The key is down on the next frame and released on the one after.

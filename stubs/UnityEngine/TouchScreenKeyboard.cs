@@ -10,7 +10,9 @@ namespace UnityEngine
 		static bool pendingDone;
 
 		public string text { get; set; }
-		public bool done { get; private set; }
+		// Done takes effect after the typed text has been seen for a frame, as a user types, then closes.
+		int doneFrame = -1;
+		public bool done { get { return doneFrame >= 0 && Time.frameCount >= doneFrame; } }
 		public bool active { get; set; }
 		public TouchScreenKeyboardType type { get; private set; }
 
@@ -31,7 +33,7 @@ namespace UnityEngine
 		{
 			if (current == null || !current.active) { pendingText = text ?? ""; pendingDone = done; return; }
 			current.text = text ?? "";
-			if (done) { current.done = true; current.active = false; }
+			if (done) { current.doneFrame = Time.frameCount + 2; current.active = false; }
 		}
 
 		internal static bool IsOpen { get { return current != null && current.active; } }
