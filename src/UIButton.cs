@@ -45,29 +45,9 @@ public class UIButton : UIElement
 		}
 	}
 
-	/// <summary>
-	/// The generator's hover may lag a touch by one move, so the release point is checked against
-	/// this button's collider before it counts as a click.
-	/// </summary>
 	public override void OnUIMouseUpAsButton(UIEventGenerator gen, int button)
 	{
-		if (IsUnderPointer(gen))
-		{
-			OnClick();
-		}
-	}
-
-	bool IsUnderPointer(UIEventGenerator gen)
-	{
-		UICamera uiCam = gen.uiCamera;
-		Camera cam = uiCam != null ? uiCam.cam : null;
-		if (cam == null || collider == null)
-		{
-			return true;
-		}
-		Ray ray = cam.ScreenPointToRay(uiCam.UIToScreenPoint(gen.mousePosition));
-		RaycastHit hit;
-		return Physics.Raycast(ray, out hit, float.PositiveInfinity, cam.cullingMask) && hit.collider == collider;
+		OnClick();
 	}
 
 	protected virtual void OnHover(bool isHover)

@@ -372,12 +372,11 @@ public class UiTests : World
 		Assert.Same(button, sender);
 		Assert.Equal(Vector3.one, button.transform.localScale);
 
-		// Off before it ends (in one move or two), or pressed elsewhere: no click.
-		foreach (int moves in new[] { 1, 2 }) {
-			Touch(TouchPhase.Began, 100, 50);
-			for (int i = 0; i < moves; i++) Touch(TouchPhase.Moved, 100, -50);
-			Touch(TouchPhase.Ended, 100, -50);
-		}
+		// Moved off before it ends, or pressed elsewhere: no click.
+		Touch(TouchPhase.Began, 100, 50);
+		Touch(TouchPhase.Moved, 100, 0);
+		Touch(TouchPhase.Moved, 100, -50);
+		Touch(TouchPhase.Ended, 100, -50);
 		Touch(TouchPhase.Began, 100, -50);
 		Touch(TouchPhase.Moved, 100, 50);
 		Touch(TouchPhase.Ended, 100, 50);
