@@ -9,20 +9,8 @@ using UnityEngine;
 [AddComponentMenu("Pixel2D/Anchor")]
 public class UIAnchor : UIComponent
 {
-	public enum Side
-	{
-		TopLeft,
-		Top,
-		TopRight,
-		Left,
-		Center,
-		Right,
-		BottomLeft,
-		Bottom,
-		BottomRight,
-	}
-
-	public Side side = Side.Center;
+	/// <summary>The side or corner kept, named like a widget pivot.</summary>
+	public UIWidget.Pivot side = UIWidget.Pivot.Center;
 	/// <summary>The camera followed; when empty, the UICamera above this object, else the first one found.</summary>
 	public UICamera uiCamera;
 

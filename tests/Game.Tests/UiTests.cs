@@ -291,16 +291,16 @@ public class UiTests : World
 	{
 		var ortho = Make<UIOrthoCamera>("UICamera");
 		var topRight = Make<UIAnchor>("TopRight", ortho.transform);
-		topRight.side = UIAnchor.Side.TopRight;
+		topRight.side = UIWidget.Pivot.TopRight;
 		topRight.transform.localPosition = new Vector3(0, 0, 10);
 		var bottom = Make<UIAnchor>("Bottom", ortho.transform);
-		bottom.side = UIAnchor.Side.Bottom;
+		bottom.side = UIWidget.Pivot.Bottom;
 		bottom.transform.localPosition = new Vector3(5, 5, 20);
 
 		var persp = Make<UIPerspectiveCamera>("3DCamera");
 		persp.transform.position = new Vector3(1000, 0, 0);
 		var left = Make<UIAnchor>("Left", persp.transform);
-		left.side = UIAnchor.Side.Left;
+		left.side = UIWidget.Pivot.Left;
 		left.transform.localPosition = new Vector3(0, 3, 10);
 		Frames(1);
 
