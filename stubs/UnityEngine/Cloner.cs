@@ -82,7 +82,7 @@ namespace UnityEngine
 			for (var t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component) && t != typeof(Object) && t != typeof(object); t = t.BaseType)
 				foreach (var f in t.GetFields(Flags)) {
 					if (f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
-					if (t.Assembly != engineAssembly && (f.IsInitOnly || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false)))) continue;
+					if (t.Assembly != engineAssembly && !IsSerialized(f)) continue;
 					list.Add(f);
 				}
 			result = list.ToArray();
@@ -90,7 +90,20 @@ namespace UnityEngine
 			return result;
 		}
 
-		static bool IsList(Type t) { return t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>); }
+		// A game field Unity serializes: public or [SerializeField], not readonly.
+		internal static bool IsSerialized(FieldInfo f) { return !f.IsInitOnly && (f.IsPublic || f.IsDefined(typeof(SerializeField), false)); }
+		internal static bool IsList(Type t) { return t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>); }
+
+		// An array or List<> of type t (element type et) holding item(i) for each i below n.
+		internal static IList NewList(Type t, Type et, int n, Func<int, object> item)
+		{
+			IList list = t.IsArray ? Array.CreateInstance(et, n) : (IList)Activator.CreateInstance(t);
+			for (int i = 0; i < n; i++) {
+				object e = item(i);
+				if (t.IsArray) list[i] = e; else list.Add(e);
+			}
+			return list;
+		}
 
 		// Copies a value the way serialization would; false means a game field Unity would not serialize (left as constructed).
 		static bool TryCopy(object v, Type type, bool engine, Dictionary<Object, Object> map, int depth, out object result)
@@ -107,13 +120,10 @@ namespace UnityEngine
 				if (!engine && (et.IsArray || IsList(et) || !Serializable(et))) return false;
 				if (v == null) { result = null; return true; }
 				var src = (IList)v;
-				IList dst = type.IsArray ? Array.CreateInstance(et, src.Count) : (IList)Activator.CreateInstance(type);
-				for (int i = 0; i < src.Count; i++) {
+				result = NewList(type, et, src.Count, i => {
 					object e;
-					if (!TryCopy(src[i], et, engine, map, depth + 1, out e)) e = null;
-					if (type.IsArray) dst[i] = e; else dst.Add(e);
-				}
-				result = dst;
+					return TryCopy(src[i], et, engine, map, depth + 1, out e) ? e : null;
+				});
 				return true;
 			}
 			if (engine || type.Assembly == engineAssembly) return true;

@@ -16,7 +16,7 @@ namespace UnityEngine
 		static readonly List<AsyncOperation> levelOps = new List<AsyncOperation>();
 
 		internal static double time, realtime, fixedAccumulator;
-		internal static float deltaTime, unscaledDelta;
+		internal static float deltaTime;
 		internal static int frameCount;
 		internal static bool inFixed, inFrame, quitPending;
 		internal static string pendingLevel;
@@ -63,10 +63,7 @@ namespace UnityEngine
 					b.live = true;
 					if ((object)mb != null) Messages.Call(mb, Msgs(mb).OnEnable);
 				}
-				else if (!should && b.live) {
-					b.live = false;
-					if ((object)mb != null) Messages.Call(mb, Msgs(mb).OnDisable);
-				}
+				else if (!should) Disable(b);
 			}
 			if ((object)mb != null && !go.activeInHierarchy) Coroutines.StopOwner(mb);
 		}
@@ -86,6 +83,15 @@ namespace UnityEngine
 			else obj.destroyed = true;
 		}
 
+		// A live behaviour stops being live and gets OnDisable.
+		static void Disable(Behaviour b)
+		{
+			if ((object)b == null || !b.live) return;
+			b.live = false;
+			var mb = b as MonoBehaviour;
+			if ((object)mb != null) Messages.Call(mb, Msgs(mb).OnDisable);
+		}
+
 		static void Collect(GameObject go, List<GameObject> list)
 		{
 			list.Add(go);
@@ -99,13 +105,7 @@ namespace UnityEngine
 			Collect(root, list);
 			foreach (var g in list) g.dying = true;
 			foreach (var g in list)
-				foreach (var c in g.components.ToArray()) {
-					var b = c as Behaviour;
-					if ((object)b != null && b.live) {
-						b.live = false;
-						if (b is MonoBehaviour) Messages.Call((MonoBehaviour)b, Msgs((MonoBehaviour)b).OnDisable);
-					}
-				}
+				foreach (var c in g.components.ToArray()) Disable(c as Behaviour);
 			foreach (var g in list)
 				foreach (var c in g.components.ToArray()) EndComponent(c);
 			foreach (var g in list) {
@@ -128,11 +128,7 @@ namespace UnityEngine
 
 		static void DestroyComponent(Component c)
 		{
-			var b = c as Behaviour;
-			if ((object)b != null && b.live) {
-				b.live = false;
-				if (b is MonoBehaviour) Messages.Call((MonoBehaviour)b, Msgs((MonoBehaviour)b).OnDisable);
-			}
+			Disable(c as Behaviour);
 			if (c.destroyed || c.ending) return;
 			c.ending = true;
 			EndComponent(c);
@@ -172,7 +168,7 @@ namespace UnityEngine
 		{
 			inFrame = true;
 			frameCount++;
-			unscaledDelta = Host.frameStep;
+			float unscaledDelta = Host.frameStep;
 			deltaTime = unscaledDelta * Time.timeScale;
 			time += deltaTime;
 			realtime += unscaledDelta;
@@ -277,7 +273,7 @@ namespace UnityEngine
 			levelOps.Clear();
 			Coroutines.Reset();
 			time = realtime = fixedAccumulator = 0;
-			deltaTime = unscaledDelta = 0f;
+			deltaTime = 0f;
 			frameCount = 0;
 			inFixed = inFrame = quitPending = false;
 			pendingLevel = null;

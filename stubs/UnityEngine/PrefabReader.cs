@@ -106,7 +106,7 @@ namespace UnityEngine
 		{
 			for (var t = type; t != null && t != typeof(object); t = t.BaseType) {
 				var f = t.GetField(name, Flags);
-				if (f != null && !f.IsInitOnly && (f.IsPublic || f.IsDefined(typeof(SerializeField), false))) return f;
+				if (f != null && Cloner.IsSerialized(f)) return f;
 			}
 			return null;
 		}
@@ -121,7 +121,6 @@ namespace UnityEngine
 		}
 
 		static float F(JsonElement a, int i, float def) { return i < a.GetArrayLength() ? a[i].GetSingle() : def; }
-		static bool IsList(Type t) { return t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>); }
 
 		object Value(JsonElement v, Type t)
 		{
@@ -143,15 +142,9 @@ namespace UnityEngine
 					if (t == typeof(Color)) return new Color(F(v, 0, 0), F(v, 1, 0), F(v, 2, 0), F(v, 3, 1));
 					if (t == typeof(Color32)) return new Color32((byte)F(v, 0, 0), (byte)F(v, 1, 0), (byte)F(v, 2, 0), (byte)F(v, 3, 255));
 					if (t == typeof(Rect)) return new Rect(F(v, 0, 0), F(v, 1, 0), F(v, 2, 0), F(v, 3, 0));
-					if (t.IsArray || IsList(t)) {
+					if (t.IsArray || Cloner.IsList(t)) {
 						Type et = t.IsArray ? t.GetElementType() : t.GetGenericArguments()[0];
-						int n = v.GetArrayLength();
-						IList list = t.IsArray ? Array.CreateInstance(et, n) : (IList)Activator.CreateInstance(t);
-						for (int i = 0; i < n; i++) {
-							object e = Value(v[i], et);
-							if (t.IsArray) list[i] = e; else list.Add(e);
-						}
-						return list;
+						return Cloner.NewList(t, et, v.GetArrayLength(), i => Value(v[i], et));
 					}
 				}
 				if (v.ValueKind == JsonValueKind.Object) {

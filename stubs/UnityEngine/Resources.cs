@@ -1,6 +1,7 @@
 // Stand-in for Unity's Resources and TextAsset (engine, not rebuilt): loads text files and JSON prefabs from the host's Resources folder, cached per path.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.IO;
 using System.Text;
 
@@ -28,7 +29,7 @@ namespace UnityEngine
 		static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
 		static readonly string[] textExts = { ".txt", ".xml", ".bytes", ".json", ".csv" };
 		static readonly string[] prefabExts = { ".prefab" };
-		static readonly string[] allExts = { ".prefab", ".txt", ".xml", ".bytes", ".json", ".csv" };
+		static readonly string[] allExts = prefabExts.Concat(textExts).ToArray();
 
 		internal static void Reset() { cache.Clear(); }
 

@@ -92,8 +92,7 @@ namespace UnityEngine
 			{
 				if ((object)value != null && value.destroyed) value = null;
 				if ((object)value == (object)parentTransform) return;
-				for (var t = value; (object)t != null; t = t.parentTransform)
-					if ((object)t == this) return;
+				if ((object)value != null && value.IsChildOf(this)) return;
 				Vector3 p = position, s = lossyScale;
 				Quaternion r = rotation;
 				bool wasActive = gameObject.activeInHierarchy;
