@@ -9,14 +9,13 @@ namespace com.evlatra
 		// Left null, a payment answers "Failed".
 		public static string NextPayResult;
 
-		bool initComplete;
-		bool initSuccess;
+		bool initComplete;	// init always succeeds once complete
 
 		public MMPay(object activity) { }
 
 		public void init(string appid, string appkey)
 		{
-			Host.Post(() => { initSuccess = true; initComplete = true; });
+			Host.Post(() => { initComplete = true; });
 		}
 
 		public bool isInitComplete()
@@ -26,7 +25,7 @@ namespace com.evlatra
 
 		public bool isInitSuccess()
 		{
-			return initSuccess;
+			return initComplete;
 		}
 
 		// Answers IPayCallback.onResult(paycode, result, code) on a later frame.

@@ -223,7 +223,7 @@ namespace UnityEngine
 			var m = AndroidJavaObject.Pick(AndroidJavaObject.Methods(GetType(), methodName, false), args, out conv);
 			if (m == null) throw new AndroidJavaException("No such proxy method: " + GetType().FullName + "." + methodName + " (" + javaInterface + ")");
 			object r = AndroidJavaObject.Run(m, this, conv);
-			return r == null ? null : r as AndroidJavaObject ?? new AndroidJavaObject(r.GetType(), r);
+			return AndroidJavaObject.To<AndroidJavaObject>(r);
 		}
 	}
 }

@@ -95,12 +95,6 @@ namespace UnityEngine
 
 		public AnimationState this[string name] { get { return Find(name); } }
 
-		public AnimationClip GetClip(string name)
-		{
-			var s = Find(name);
-			return s != null ? s.clip : null;
-		}
-
 		public bool isPlaying
 		{
 			get {
@@ -124,10 +118,7 @@ namespace UnityEngine
 			var s = Lookup(animation);
 			if (s == null) return false;
 			queued.Clear();
-			foreach (var o in states) if (o != s) o.Halt();
-			s.enabled = true;
-			s.weight = 1f;
-			s.fadeRate = 0f;
+			Fade(s, 0f);
 			return true;
 		}
 

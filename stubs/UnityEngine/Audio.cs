@@ -5,7 +5,7 @@ namespace UnityEngine
 {
 	public sealed class AudioClip : Object
 	{
-		int m_Samples, m_Channels = 1, m_Frequency = 44100;
+		int m_Samples, m_Frequency = 44100;
 
 		public float length { get { return m_Frequency > 0 ? (float)m_Samples / m_Frequency : 0f; } }
 
@@ -14,7 +14,6 @@ namespace UnityEngine
 			var c = new AudioClip();
 			c.name = name;
 			c.m_Samples = Math.Max(0, lengthSamples);
-			c.m_Channels = channels;
 			c.m_Frequency = frequency;
 			return c;
 		}

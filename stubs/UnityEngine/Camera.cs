@@ -16,7 +16,6 @@ namespace UnityEngine
 		public RenderTexture targetTexture;
 		[NonSerialized] float m_Aspect;
 		[NonSerialized] bool m_AspectSet;
-		[NonSerialized] internal int renderCount;
 
 		// Width over height of the pixel rect unless set by script.
 		public float aspect
@@ -59,8 +58,8 @@ namespace UnityEngine
 			}
 		}
 
-		// Nothing is drawn; the request is only counted.
-		public void Render() { renderCount++; }
+		// Nothing is drawn.
+		public void Render() { }
 
 		// A ray from the near plane through the screen point (pixels, origin bottom-left). The camera
 		// looks along its transform's +z; its scale is ignored, as in Unity.

@@ -20,7 +20,19 @@ namespace UnityEngine
 			return min.x <= o.max.x + pad && o.min.x <= max.x + pad && min.y <= o.max.y + pad && o.min.y <= max.y + pad
 				&& min.z <= o.max.z + pad && o.min.z <= max.z + pad;
 		}
-		public static float Get(Vector3 v, int axis) { return axis == 0 ? v.x : axis == 1 ? v.y : v.z; }
+		// Axis of least overlap with o (the first on a tie), its depth (0 or less when apart) and the
+		// way out along it: +1 when o's far side is the nearer one.
+		public int Shallowest(Box o, out float depth, out float sign)
+		{
+			int axis = 0;
+			depth = float.MaxValue;
+			sign = 0f;
+			for (int i = 0; i < 3; i++) {
+				float up = o.max[i] - min[i], down = max[i] - o.min[i], d = Mathf.Min(up, down);
+				if (d < depth) { depth = d; axis = i; sign = up < down ? 1f : -1f; }
+			}
+			return axis;
+		}
 		public static Vector3 Along(int axis, float d) { return new Vector3(axis == 0 ? d : 0f, axis == 1 ? d : 0f, axis == 2 ? d : 0f); }
 	}
 
@@ -28,8 +40,6 @@ namespace UnityEngine
 	{
 		public bool enabled = true;
 		public bool isTrigger;
-
-		public Bounds bounds { get { Box b = GetBox(); return new Bounds(b.center, b.max - b.min); } }
 
 		// Rigidbody on this object or the nearest parent that has one.
 		public Rigidbody attachedRigidbody
@@ -125,7 +135,7 @@ namespace UnityEngine
 			var found = new List<int>();
 			int[] order = motion.y > 0f ? new[] { 1, 0, 2 } : new[] { 0, 2, 1 };
 			foreach (int axis in order) {
-				float d = Box.Get(motion, axis);
+				float d = motion[axis];
 				if (d == 0f) continue;
 				float got = Sweep(me, axis, d, boxes, found);
 				if (axis != 1 && found.Count > 0 && wasGrounded && stepOffset > 0f) {
@@ -165,14 +175,14 @@ namespace UnityEngine
 				Contact c = contacts[i];
 				Box b = boxes[c.index], m = boxesAtContact[i];
 				Vector3 mc = m.center;
-				float face = c.dir > 0f ? Box.Get(b.min, c.axis) : Box.Get(b.max, c.axis);
+				float face = c.dir > 0f ? b.min[c.axis] : b.max[c.axis];
 				float px = c.axis == 0 ? face : Mathf.Clamp(mc.x, Mathf.Max(m.min.x, b.min.x), Mathf.Min(m.max.x, b.max.x));
 				float py = c.axis == 1 ? face : Mathf.Clamp(mc.y, Mathf.Max(m.min.y, b.min.y), Mathf.Min(m.max.y, b.max.y));
 				float pz = c.axis == 2 ? face : Mathf.Clamp(mc.z, Mathf.Max(m.min.z, b.min.z), Mathf.Min(m.max.z, b.max.z));
 				var hit = new ControllerColliderHit {
 					controller = this, collider = solids[c.index], point = new Vector3(px, py, pz),
 					normal = Box.Along(c.axis, -c.dir), moveDirection = direction,
-					moveLength = Mathf.Abs(Box.Get(moved, c.axis)),
+					moveLength = Mathf.Abs(moved[c.axis]),
 				};
 				gameObject.SendMessage("OnControllerColliderHit", hit, SendMessageOptions.DontRequireReceiver);
 			}
@@ -190,7 +200,7 @@ namespace UnityEngine
 			for (int k = 0; k < boxes.Count; k++) {
 				Box b = boxes[k];
 				if (!Overlap(me, b, a1) || !Overlap(me, b, a2)) continue;
-				float gap = d > 0f ? Box.Get(b.min, axis) - Box.Get(me.max, axis) : Box.Get(me.min, axis) - Box.Get(b.max, axis);
+				float gap = d > 0f ? b.min[axis] - me.max[axis] : me.min[axis] - b.max[axis];
 				if (gap < -Eps) continue;
 				gap = Mathf.Max(gap, 0f);
 				if (gap > allowed + Eps) continue;
@@ -203,7 +213,7 @@ namespace UnityEngine
 
 		static bool Overlap(Box a, Box b, int axis)
 		{
-			return Box.Get(a.max, axis) - Box.Get(b.min, axis) > Eps && Box.Get(b.max, axis) - Box.Get(a.min, axis) > Eps;
+			return a.max[axis] - b.min[axis] > Eps && b.max[axis] - a.min[axis] > Eps;
 		}
 	}
 }

@@ -60,16 +60,6 @@ namespace UnityEngine
 
 		static long Key(char c, int size, FontStyle style) { return ((long)size << 24) | ((long)style << 16) | c; }
 
-		public CharacterInfo[] characterInfo
-		{
-			get
-			{
-				CharacterInfo[] r = new CharacterInfo[order.Count];
-				for (int i = 0; i < r.Length; i++) r[i] = Info(glyphs[order[i]]);
-				return r;
-			}
-		}
-
 		public void RequestCharactersInTexture(string characters) { RequestCharactersInTexture(characters, 0, FontStyle.Normal); }
 		public void RequestCharactersInTexture(string characters, int size) { RequestCharactersInTexture(characters, size, FontStyle.Normal); }
 

@@ -111,8 +111,6 @@ namespace UnityEngine
 			groups.Clear();
 			lastMouse = Vector2.zero;
 			Event.current = null;
-			RenderTexture.active = null;
-			TouchScreenKeyboard.ResetAll();
 		}
 
 		static bool Repainting { get { return Event.current != null && Event.current.type == EventType.Repaint; } }

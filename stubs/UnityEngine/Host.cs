@@ -62,7 +62,6 @@ namespace UnityEngine
 		// Touches seen by Input during the next frame only.
 		public static void SetTouches(params Touch[] touches) { Input.nextTouches = touches ?? new Touch[0]; }
 		public static void SetMousePosition(Vector3 position) { Input.nextMouse = position; }
-		public static void SetMouseButton(int button, bool held) { Input.wantedButtons[button] = held; }
 
 		public static void Pause(bool paused) { Engine.Broadcast("OnApplicationPause", paused); }
 		public static void Focus(bool focused) { Engine.Broadcast("OnApplicationFocus", focused); }
@@ -89,6 +88,8 @@ namespace UnityEngine
 			exceptions.Clear();
 			Physics.ResetAll();
 			GUI.ResetAll();
+			RenderTexture.active = null;
+			TouchScreenKeyboard.ResetAll();
 			AudioSource.ResetAll();
 			AndroidJavaObject.ResetAll();
 		}

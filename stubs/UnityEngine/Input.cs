@@ -30,15 +30,13 @@ namespace UnityEngine
 
 	public static class Input
 	{
-		// Host side: wanted key/button state and touches for the next frame.
+		// Host side: wanted key state and touches for the next frame.
 		internal static readonly HashSet<KeyCode> wantedKeys = new HashSet<KeyCode>();
 		internal static readonly HashSet<KeyCode> pressOnce = new HashSet<KeyCode>();
-		internal static readonly bool[] wantedButtons = new bool[3];
 		internal static Touch[] nextTouches = new Touch[0];
 		internal static Vector3 nextMouse = Vector3.zero;
 
 		static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
-		static readonly bool[] buttons = new bool[3], buttonsDown = new bool[3], buttonsUp = new bool[3];
 		static Touch[] frameTouches = new Touch[0];
 		static Vector3 mouse = Vector3.zero;
 
@@ -53,11 +51,6 @@ namespace UnityEngine
 			// A pressed key is down for one frame and released on the next.
 			foreach (var k in pressOnce) wantedKeys.Remove(k);
 			pressOnce.Clear();
-			for (int i = 0; i < 3; i++) {
-				buttonsDown[i] = wantedButtons[i] && !buttons[i];
-				buttonsUp[i] = !wantedButtons[i] && buttons[i];
-				buttons[i] = wantedButtons[i];
-			}
 			frameTouches = nextTouches;
 			nextTouches = new Touch[0];
 			mouse = nextMouse;
@@ -66,7 +59,6 @@ namespace UnityEngine
 		internal static void Reset()
 		{
 			wantedKeys.Clear(); pressOnce.Clear(); held.Clear(); down.Clear(); up.Clear();
-			for (int i = 0; i < 3; i++) wantedButtons[i] = buttons[i] = buttonsDown[i] = buttonsUp[i] = false;
 			nextTouches = frameTouches = new Touch[0];
 			nextMouse = mouse = Vector3.zero;
 		}
@@ -80,8 +72,5 @@ namespace UnityEngine
 		public static Touch[] touches { get { return (Touch[])frameTouches.Clone(); } }
 
 		public static Vector3 mousePosition { get { return mouse; } }
-		public static bool GetMouseButton(int button) { return button >= 0 && button < 3 && buttons[button]; }
-		public static bool GetMouseButtonDown(int button) { return button >= 0 && button < 3 && buttonsDown[button]; }
-		public static bool GetMouseButtonUp(int button) { return button >= 0 && button < 3 && buttonsUp[button]; }
 	}
 }

@@ -112,7 +112,7 @@ namespace UnityEngine
 				int enterAxis = -1;
 				bool miss = false;
 				for (int i = 0; i < 3 && !miss; i++) {
-					float o = Box.Get(origin, i), d = Box.Get(dir, i), lo = Box.Get(b.min, i), hi = Box.Get(b.max, i);
+					float o = origin[i], d = dir[i], lo = b.min[i], hi = b.max[i];
 					if (Mathf.Abs(d) < 1e-9f) { miss = o < lo || o > hi; continue; }
 					float t1 = (lo - o) / d, t2 = (hi - o) / d;
 					if (t1 > t2) { float s = t1; t1 = t2; t2 = s; }
@@ -126,7 +126,7 @@ namespace UnityEngine
 				found = true;
 				hitInfo = new RaycastHit {
 					collider = c, distance = tEnter, point = origin + dir * tEnter,
-					normal = Box.Along(enterAxis, Box.Get(dir, enterAxis) > 0f ? -1f : 1f),
+					normal = Box.Along(enterAxis, dir[enterAxis] > 0f ? -1f : 1f),
 				};
 			}
 			return found;
@@ -145,7 +145,7 @@ namespace UnityEngine
 			List<Collider> live = LiveColliders();
 			ResolveBodies(live);
 
-			var boxes = new Dictionary<Collider, Box>(new RefComparer());
+			var boxes = new Dictionary<Collider, Box>();
 			foreach (Collider c in live) boxes[c] = c.GetBox();
 
 			var cmp = new PairComparer();
@@ -192,18 +192,14 @@ namespace UnityEngine
 			foreach (Collider m in live) {
 				Rigidbody rb = m.attachedRigidbody;
 				if (m.isTrigger || rb == null || rb.isKinematic) continue;
+				Box a = m.GetBox();
 				foreach (Collider c in live) {
 					if (ReferenceEquals(c, m) || c.isTrigger || SameBody(m, c) || c is CharacterController) continue;
-					Box a = m.GetBox(), b = c.GetBox();
-					int axis = -1;
-					float depth = float.MaxValue, sign = 0f;
-					for (int i = 0; i < 3; i++) {
-						float up = Box.Get(b.max, i) - Box.Get(a.min, i), down = Box.Get(a.max, i) - Box.Get(b.min, i);
-						float d = Mathf.Min(up, down);
-						if (d <= 0f) { axis = -1; break; }
-						if (d < depth) { depth = d; axis = i; sign = up < down ? 1f : -1f; }
-					}
-					if (axis >= 0) rb.transform.position = rb.transform.position + Box.Along(axis, sign * depth);
+					float depth, sign;
+					int axis = a.Shallowest(c.GetBox(), out depth, out sign);
+					if (depth <= 0f) continue;
+					rb.transform.position = rb.transform.position + Box.Along(axis, sign * depth);
+					a = m.GetBox();
 				}
 			}
 		}
@@ -212,15 +208,11 @@ namespace UnityEngine
 		{
 			Vector3 lo = Vector3.Max(a.min, b.min), hi = Vector3.Min(a.max, b.max);
 			Vector3 ac = a.center, bc = b.center;
-			int axis = 0;
-			float least = float.MaxValue;
-			for (int i = 0; i < 3; i++) {
-				float depth = Mathf.Min(Box.Get(a.max, i) - Box.Get(b.min, i), Box.Get(b.max, i) - Box.Get(a.min, i));
-				if (depth < least) { least = depth; axis = i; }
-			}
+			float depth, sign;
+			int axis = a.Shallowest(b, out depth, out sign);
 			var contact = new ContactPoint {
 				point = (lo + hi) * 0.5f, thisCollider = self, otherCollider = other,
-				normal = Box.Along(axis, Box.Get(ac, axis) >= Box.Get(bc, axis) ? 1f : -1f),
+				normal = Box.Along(axis, ac[axis] >= bc[axis] ? 1f : -1f),
 			};
 			var collision = new Collision { collider = other, contacts = new[] { contact } };
 			Rigidbody rb = self.attachedRigidbody;
@@ -240,12 +232,6 @@ namespace UnityEngine
 			var result = new List<Pair>();
 			foreach (Pair p in from) if (!set.Contains(p)) result.Add(p);
 			return result;
-		}
-
-		sealed class RefComparer : IEqualityComparer<Collider>
-		{
-			public bool Equals(Collider x, Collider y) { return ReferenceEquals(x, y); }
-			public int GetHashCode(Collider c) { return RuntimeHelpers.GetHashCode(c); }
 		}
 
 		internal static void ResetAll()
