@@ -24,21 +24,12 @@ public class BootTests : World
 		Host.Quit();
 		NoExceptions();
 
-		Host.Reset();
-		Host.persistentDataPath = dataDir;
-		NewProcess();
+		NewWorld();
 		Boot();
 		Assert.Equal("shop", Host.lastLevelRequested);
 		Assert.True(ShopUI.hintBuy);
 		Assert.Equal(2, GameData.Instance.gameCount);
 		NoExceptions();
-	}
-
-	void NewWorld()
-	{
-		Host.Reset();
-		Host.persistentDataPath = dataDir;
-		NewProcess();
 	}
 
 	[Fact]

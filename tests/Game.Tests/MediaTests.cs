@@ -10,7 +10,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -27,11 +26,6 @@ public class MediaTests : World
 	static AudioSource[] Sources()
 	{
 		return Resources.FindObjectsOfTypeAll(typeof(AudioSource)).Cast<AudioSource>().ToArray();
-	}
-
-	static void Set(object o, string name, object value)
-	{
-		o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(o, value);
 	}
 
 	// ---- J17 Audio ----
@@ -161,9 +155,7 @@ public class MediaTests : World
 	[Fact]
 	public void Button_sound_plays_when_its_button_is_tapped()
 	{
-		var cam = Make<Camera>("UICamera");
-		cam.gameObject.AddComponent<UIOrthoCamera>();
-		cam.gameObject.AddComponent<UIStandardEventGenerator>();
+		UiCamera();
 		var go = new GameObject("Button");
 		go.transform.position = new Vector3(0, 0, 10);
 		go.AddComponent<BoxCollider>().size = new Vector3(100, 100, 1);
@@ -172,11 +164,9 @@ public class MediaTests : World
 		Frames(2);
 		Assert.Empty(Sources());
 		var at = new Vector2(400, 240);
-		Host.SetTouches(new Touch(0, at, Vector2.zero, TouchPhase.Began));
-		Frames(1);
+		Touch(at, TouchPhase.Began);
 		Assert.Empty(Sources());
-		Host.SetTouches(new Touch(0, at, Vector2.zero, TouchPhase.Ended));
-		Frames(1);
+		Touch(at, TouchPhase.Ended);
 		var src = Assert.Single(Sources());
 		Assert.Equal("click", src.clip.name);
 		Assert.True(src.isPlaying);

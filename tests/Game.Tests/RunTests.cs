@@ -11,7 +11,7 @@ public class RunTests : World
 
 	// main_scene: the camera (CameraSystem, WhiteInOut), the run's UI under a UI camera whose buttons
 	// take touches, the music, the action system, the role's start and MainScene pointing at them.
-	MainScene Lay()
+	void Lay()
 	{
 		var camGo = new GameObject("Main Camera");
 		camGo.tag = "MainCamera";
@@ -21,12 +21,8 @@ public class RunTests : World
 		white.time = 0.5f;
 		white.coverMaterial = new Material(Shader.Find("Particles/Additive"));
 
-		var ui = new GameObject("UICamera");
-		uiCam = ui.transform;
+		uiCam = UiCamera().transform;
 		uiCam.position = new Vector3(0, 1000, 0);
-		ui.AddComponent<Camera>();
-		ui.AddComponent<UIOrthoCamera>();
-		ui.AddComponent<UIStandardEventGenerator>();
 
 		var sceneUI = Make<SceneUI>("SceneUI", uiCam);
 		var t = sceneUI.transform;
@@ -80,15 +76,11 @@ public class RunTests : World
 		main.rolePosition.position = new Vector3(0, 0.5f, 0);
 		main.whiteInOut = white;
 		main.unlockPanel = unlock;
-		return main;
 	}
 
 	static T Panel<T>(string name, Transform parent) where T : Component
 	{
-		var go = new GameObject(name);
-		go.SetActive(false);
-		go.transform.parent = parent;
-		return go.AddComponent<T>();
+		return Inactive(name, parent).AddComponent<T>();
 	}
 
 	// A button (x, y) pixels from the screen centre of the UI camera.
@@ -105,20 +97,16 @@ public class RunTests : World
 	{
 		Vector3 d = b.transform.position - uiCam.position;
 		var p = new Vector2(Screen.width / 2 + d.x, Screen.height / 2 + d.y);
-		Host.SetTouches(new Touch(0, p, Vector2.zero, TouchPhase.Began));
-		Frames(1);
-		Host.SetTouches(new Touch(0, p, Vector2.zero, TouchPhase.Ended));
-		Frames(1);
+		Touch(p, TouchPhase.Began);
+		Touch(p, TouchPhase.Ended);
 	}
 
 	static void Swipe(Vector2 from, Vector2 delta)
 	{
-		Host.SetTouches(new Touch(0, from, Vector2.zero, TouchPhase.Began));
-		Frames(1);
+		Touch(from, TouchPhase.Began);
 		Host.SetTouches(new Touch(0, from + delta, delta, TouchPhase.Moved));
 		Frames(1);
-		Host.SetTouches(new Touch(0, from + delta, Vector2.zero, TouchPhase.Ended));
-		Frames(1);
+		Touch(from + delta, TouchPhase.Ended);
 	}
 
 	static Role role { get { return All<Role>().Single(); } }

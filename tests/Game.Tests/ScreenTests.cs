@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -10,17 +9,12 @@ public class ScreenTests : World
 {
 	const int UILayer = 5;
 
-	static UIAtlas Atlas { get { return (UIAtlas)Resources.Load("UI/Atlas", typeof(UIAtlas)); } }
-
 	// The UI camera: orthographic, one unit a screen pixel, centred on the origin, seeing the UI layer only.
 	static Transform UICamera()
 	{
-		var go = new GameObject("UICamera");
-		go.transform.position = new Vector3(0, 0, -100);
-		var cam = go.AddComponent<Camera>();
-		cam.cullingMask = 1 << UILayer;
-		go.AddComponent<UIOrthoCamera>();
-		go.AddComponent<UIStandardEventGenerator>();
+		var cam = UiCamera();
+		cam.transform.position = new Vector3(0, 0, -100);
+		cam.GetComponent<Camera>().cullingMask = 1 << UILayer;
 		return new GameObject("Anchor").transform;
 	}
 
@@ -35,7 +29,7 @@ public class ScreenTests : World
 		if (typeof(UIElement).IsAssignableFrom(typeof(T))) go.AddComponent<BoxCollider>().size = new Vector3(80, 40, 1);
 		var c = go.AddComponent<T>();
 		var w = c as UIWidget;
-		if (w != null) w.atlas = Atlas;
+		if (w != null) w.atlas = Atlas();
 		return c;
 	}
 
@@ -48,11 +42,6 @@ public class ScreenTests : World
 		go.transform.parent = parent;
 		go.SetActive(active);
 		return go;
-	}
-
-	static void Set(object o, string field, object value)
-	{
-		o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(o, value);
 	}
 
 	static BGMPlayer Bgm()
@@ -74,12 +63,6 @@ public class ScreenTests : World
 	static PayFailedHint Hint(Transform parent) { return W<PayFailedHint>("FailedHint", parent, 0, 0, false); }
 
 	static Vector2 At(Component c) { var p = c.transform.position; return new Vector2(p.x + Screen.width / 2f, p.y + Screen.height / 2f); }
-
-	static void Touch(Vector2 p, TouchPhase phase)
-	{
-		Host.SetTouches(new Touch(0, p, Vector2.zero, phase));
-		Frames(1);
-	}
 
 	static void Tap(Component c)
 	{
@@ -560,7 +543,7 @@ public class ScreenTests : World
 		Assert.Equal(1f, Time.timeScale);
 		NoExceptions();
 
-		Host.Reset(); Host.persistentDataPath = dataDir; NewProcess();
+		NewWorld();
 		gd = GameData.Instance;
 		gd.unlocked = true; gd.totalPlayCount = 20; gd.playCount = 5;
 		m = Run();
@@ -571,7 +554,7 @@ public class ScreenTests : World
 		NoExceptions();
 
 		// A limit reached in an earlier session keeps the gate even though the count is below it.
-		Host.Reset(); Host.persistentDataPath = dataDir; NewProcess();
+		NewWorld();
 		gd = GameData.Instance;
 		gd.needUnlock = true; gd.totalPlayCount = 1; gd.playCount = 1;
 		m = Run();

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Reflection;
 using Pixel2D;
 using UnityEngine;
 using Xunit;
@@ -11,18 +10,7 @@ public class UiTests : World
 {
 	const float K = 1f / 1024;	// one pixel of the 1024 x 1024 UI atlas texture
 
-	static UIAtlas Atlas() { return (UIAtlas)Resources.Load("UI/Atlas", typeof(UIAtlas)); }
-
 	static Mesh MeshOf(Component c) { return c.GetComponent<MeshFilter>().sharedMesh; }
-
-	static void SetField(object o, string name, object value)
-	{
-		for (var t = o.GetType(); t != null; t = t.BaseType) {
-			var f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-			if (f != null) { f.SetValue(o, value); return; }
-		}
-		throw new System.MissingFieldException(o.GetType().Name, name);
-	}
 
 	// Quad q of the mesh covers (x0, y0) top-left to (x1, y1) bottom-right, those corners carrying
 	// the UVs (u0, v0) and (u1, v1); its two triangles use its own four vertices.
@@ -270,7 +258,7 @@ public class UiTests : World
 		var icon = Widget<UISprite>("Icon", UIWidget.Pivot.Center, panel.transform);
 		icon.transform.localPosition = new Vector3(0, 30, 0);
 		foreach (var w in new[] { bg, icon }) {
-			SetField(w, "mIsStatic", true);
+			Set(w, "mIsStatic", true);
 			w.atlas = atlas;
 			w.spriteName = w == bg ? "Panel" : "White";
 			w.size = w == bg ? new Vector2(64, 64) : new Vector2(8, 8);
@@ -321,14 +309,6 @@ public class UiTests : World
 		NoExceptions();
 	}
 
-	// The UI camera as the scenes have it, with the event generator on it.
-	static UIOrthoCamera UiCamera()
-	{
-		var cam = Make<UIOrthoCamera>("UICamera");
-		cam.gameObject.AddComponent<UIStandardEventGenerator>();
-		return cam;
-	}
-
 	// An element with an 80 x 40 collider at (x, y), 10 in front of the camera.
 	static T Element<T>(string name, float x, float y, Transform parent = null) where T : UIElement
 	{
@@ -339,10 +319,9 @@ public class UiTests : World
 		return go.AddComponent<T>();
 	}
 
-	static void Touch(TouchPhase phase, float x, float y, int finger = 0)
+	static void Touch(TouchPhase phase, float x, float y)
 	{
-		Host.SetTouches(new Touch(finger, new Vector2(x + 400, y + 240), Vector2.zero, phase));
-		Frames(1);
+		Touch(new Vector2(x + 400, y + 240), phase);
 	}
 
 	static void Tap(Component c)
@@ -482,14 +461,6 @@ public class UiTests : World
 		Assert.Equal(new[] { "enter", "down1", "up1", "down0", "select", "up0", "click0", "down0", "select", "exit", "dragstart", "drag", "drag", "up0", "dragend" }, a.log);
 		Assert.Equal(new[] { "dragenter A", "drop A" }, b.log);
 		NoExceptions();
-	}
-
-	static GameObject Inactive(string name, Transform parent = null)
-	{
-		var go = new GameObject(name);
-		go.SetActive(false);
-		if (parent != null) go.transform.parent = parent;
-		return go;
 	}
 
 	// The main menu scene: camera, music, six buttons, the character, and the inactive panels and dialog template.

@@ -51,6 +51,13 @@ public abstract class World : IDisposable
 		Host.persistentDataPath = dir;
 	}
 
+	// The game started again as a new process: same saved-data folder, nothing else kept.
+	protected static void NewWorld()
+	{
+		Host.Reset();
+		NewProcess();
+	}
+
 	protected static object GetStatic(Type t, string name)
 	{
 		return t.GetField(name, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).GetValue(null);
@@ -70,6 +77,15 @@ public abstract class World : IDisposable
 		throw new MissingFieldException(o.GetType().Name, name);
 	}
 
+	protected static void Set(object o, string name, object value)
+	{
+		for (var t = o.GetType(); t != null; t = t.BaseType) {
+			var f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+			if (f != null) { f.SetValue(o, value); return; }
+		}
+		throw new MissingFieldException(o.GetType().Name, name);
+	}
+
 	protected static T Make<T>(string name, Transform parent = null) where T : Component
 	{
 		var go = new GameObject(name);
@@ -77,7 +93,32 @@ public abstract class World : IDisposable
 		return go.AddComponent<T>();
 	}
 
+	protected static UIAtlas Atlas() { return (UIAtlas)Resources.Load("UI/Atlas", typeof(UIAtlas)); }
+
+	// The UI camera as the scenes have it, with the event generator on it.
+	protected static UIOrthoCamera UiCamera()
+	{
+		var cam = Make<UIOrthoCamera>("UICamera");
+		cam.gameObject.AddComponent<UIStandardEventGenerator>();
+		return cam;
+	}
+
+	protected static GameObject Inactive(string name, Transform parent = null)
+	{
+		var go = new GameObject(name);
+		go.SetActive(false);
+		if (parent != null) go.transform.parent = parent;
+		return go;
+	}
+
 	protected static void Frames(int n) { Host.Step(n); }
+
+	// One touch (finger 0, screen pixels), seen for one frame.
+	protected static void Touch(Vector2 p, TouchPhase phase)
+	{
+		Host.SetTouches(new Touch(0, p, Vector2.zero, phase));
+		Frames(1);
+	}
 
 	protected static void Until(Func<bool> cond, int maxFrames = 2000)
 	{
