@@ -185,7 +185,7 @@ public static class AudioManager
 	static void AddFreePlayer(Player player)
 	{
         // Idle players beyond the cap have their sources destroyed instead of being queued.
-        if (freed.Count > MAX_FREE_PLAYERS) {
+        if (freed.Count >= MAX_FREE_PLAYERS) {
             player.Release();
         } else {
             freed.Enqueue(player);
@@ -382,6 +382,8 @@ public static class AudioManager
             // and mute.
             this.volume = volume;
 
+            // The source plays now, so an earlier pause no longer holds.
+            isPaused = false;
             pause = AudioManager.pause;
             mute = AudioManager.mute;
         }

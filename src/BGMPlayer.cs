@@ -81,7 +81,7 @@ public class BGMPlayer : MonoBehaviour
 
 	IEnumerator StopPlay()
 	{
-		yield return StartCoroutine(DoFade(fadeTime, volume, 0));
+		yield return StartCoroutine(DoFade(fadeTime, player.volume, 0));
 
 		player.Stop();
 	}

@@ -166,9 +166,8 @@ public class FactoryManager
 		settings.IgnoreWhitespace = true;
 		settings.IgnoreComments = true;
 		using (var rr = XmlReader.Create(new StringReader(str), settings)) {
-			// Only the first Factorys element is read. If there is none, ReadSubtree finds no
-			// start elements and nothing is registered.
-			rr.ReadToFollowing("Factorys");
+			// Only the first Factorys element is read. If there is none, nothing is registered.
+			if (!rr.ReadToFollowing("Factorys")) return;
 
 			using (var reader = rr.ReadSubtree()) {
 				while (reader.Read()) {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 
@@ -39,7 +40,7 @@ public class LevelGroupGenerator {
 
                 // A distance that fails to parse throws out of the whole generation, not just this
                 // line.
-                float distance = Convert.ToSingle (items[0].Trim ());
+                float distance = Convert.ToSingle (items[0].Trim (), CultureInfo.InvariantCulture);
 
                 List<SceneObjectRef> refs = new List<SceneObjectRef> ();
                 for (int i=1; i<items.Length; i++) {
@@ -83,7 +84,7 @@ public class LevelGroupGenerator {
                 }
 
                 } catch (Exception) {
-                        throw new ArgumentException (string.Format ("Invalid Argument at distance: {0}!", record.distance));
+                        throw new ArgumentException (string.Format (CultureInfo.InvariantCulture, "Invalid Argument at distance: {0}!", record.distance));
                 }
         }
 

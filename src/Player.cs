@@ -95,7 +95,7 @@ public class Player : MonoBehaviour
 	public void AddCoins(int count)
 	{
 		sceneData.coins += count;
-		sceneData.score += GameConfig.CoinScore;
+		sceneData.score += GameConfig.CoinScore * count;
 	}
 
 	public void AddWhistles(int count)
@@ -206,7 +206,7 @@ public class Player : MonoBehaviour
         CalcScore();
 
         // SceneData clamps water at 0, so a full drain lands exactly on 0.
-        if (sceneData.water <= 0)
+        if (!isDead && sceneData.water <= 0)
         {
 			WaterDead();
         }

@@ -31,6 +31,7 @@ public class SceneData
     {
         score = 0;
         coins = 0;
+        whistles = 0;
         water = DEFAULT_WATER;
         isRelived = false;
         reliveCount = 0;

@@ -49,6 +49,7 @@ public class WaterWarning : MonoBehaviour
 			}
 		} else {
 			if (sceneData.water < warningLimit) {
+				StopAllCoroutines();
 				StartCoroutine(StartWarning());
 			}
 		}
@@ -64,6 +65,7 @@ public class WaterWarning : MonoBehaviour
 			yield return new WaitForSeconds(interval);
 			warningRenderer.enabled = !warningRenderer.enabled;
 		}
+		warningRenderer.enabled = false;
 		soundPlayer.Stop();
 	}
 }

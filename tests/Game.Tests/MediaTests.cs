@@ -118,13 +118,13 @@ public class MediaTests : World
 		Assert.DoesNotContain(Sources(), s => s.isPlaying);
 		Assert.Equal(2, Sources().Length);
 
-		// Eight at once need eight sources; once idle the pool keeps six and destroys the rest.
+		// Eight at once need eight sources; once idle the pool keeps its cap of five and destroys the rest.
 		for (int i = 0; i < 8; i++) AudioManager.Play(AudioType.Effect, Clip("crowd", 0.1f));
 		Assert.Equal(8, Sources().Length);
 		Frames(10);
 		AudioManager.Play(AudioType.Effect, Clip("coin", 0.1f));
 		Frames(1);
-		Assert.Equal(6, Sources().Length);
+		Assert.Equal(5, Sources().Length);
 		NoExceptions();
 	}
 

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -403,9 +404,11 @@ public class RunTests : World
 		}
 		Assert.InRange(flips, 4, 8);
 		Assert.True(Sounding("warning"));
+		Until(() => !warning.warningRenderer.enabled, 20);
 		data.water = warning.warningLimit + 5;
 		Frames(10);
 		Assert.False(Sounding("warning"));
+		Assert.False(warning.warningRenderer.enabled);
 
 		Host.Pause(true);
 		Frames(1);
@@ -496,6 +499,16 @@ public class RunTests : World
 
 		var e = Assert.Throws<ArgumentException>(() => gen.GenerateFromString("3 | Coin\n12.5 | | Piano |\n"));
 		Assert.Contains("12.5", e.Message);
+
+		// A device whose locale writes decimals with a comma reads the same text.
+		var culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try {
+			Assert.Equal(4.5f, gen.GenerateFromString("4.5 | Coin\n").transform.GetChild(0).localPosition.z);
+			Assert.Contains("12.5", Assert.Throws<ArgumentException>(() => gen.GenerateFromString("12.5 | Piano\n")).Message);
+		} finally {
+			CultureInfo.CurrentCulture = culture;
+		}
 		NoExceptions();
 	}
 
