@@ -59,8 +59,8 @@ public class WaterWarning : MonoBehaviour
 	{
 		isWarning = true;
 		soundPlayer.Play(warningClip);
-		// Blinks the renderer every interval seconds until Update clears isWarning, then stops the
-		// looping sound.
+		// Blinks the renderer every interval seconds until Update clears isWarning, then hides it
+		// and stops the looping sound.
 		while (isWarning) {
 			yield return new WaitForSeconds(interval);
 			warningRenderer.enabled = !warningRenderer.enabled;
