@@ -138,7 +138,7 @@ public class ResultUI : MonoBehaviour
 			yield return null;
 		}
 		
-		if(!string.IsNullOrEmpty(text))
+		if(!keyboard.wasCanceled && !string.IsNullOrEmpty(text))
 		{
 			StartCommentRequest(text);
 		}

@@ -23,6 +23,12 @@ public class UIPausePanel : MonoBehaviour
         }
     }
 
+    // The flag starts from the object as the scene has it, so hiding a panel that starts shown works.
+    private void Awake()
+    {
+        isVisable_ = gameObject.activeSelf;
+    }
+
     private void Start()
     {
         quitButton.onClick += OnHomeButton;

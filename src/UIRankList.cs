@@ -113,7 +113,8 @@ public class UIRankList : UIElement
 
     private void Scroll(float delta)
     {
-        if (delta == 0)
+        // An empty list has no nodes to move.
+        if (delta == 0 || head == null)
         {
             return;
         }

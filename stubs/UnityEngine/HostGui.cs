@@ -27,6 +27,9 @@ namespace UnityEngine
 		// Sets the on-screen keyboard's text (the open one, else the next opened); done closes it.
 		public static void SetKeyboardText(string text, bool done) { TouchScreenKeyboard.Apply(text, done); }
 
+		// Cancels the open on-screen keyboard (the back key): done and wasCanceled, the typed text kept.
+		public static void CancelKeyboard() { TouchScreenKeyboard.Cancel(); }
+
 		public static bool KeyboardOpen { get { return TouchScreenKeyboard.IsOpen; } }
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's TouchScreenKeyboard (engine, not rebuilt): the host types the text and closes it.
+// Stand-in for Unity's TouchScreenKeyboard (engine, not rebuilt): the host types the text and closes or cancels it.
 namespace UnityEngine
 {
 	public enum TouchScreenKeyboardType { Default = 0, ASCIICapable = 1, NumbersAndPunctuation = 2, URL = 3, NumberPad = 4, PhonePad = 5, NamePhonePad = 6, EmailAddress = 7 }
@@ -13,6 +13,8 @@ namespace UnityEngine
 		// Done takes effect after the typed text has been seen for a frame, as a user types, then closes.
 		int doneFrame = -1;
 		public bool done { get { return doneFrame >= 0 && Time.frameCount >= doneFrame; } }
+		bool canceled;
+		public bool wasCanceled { get { return canceled && done; } }
 		public bool active { get; set; }
 		public TouchScreenKeyboardType type { get; private set; }
 
@@ -35,6 +37,8 @@ namespace UnityEngine
 			current.text = text ?? "";
 			if (done) { current.doneFrame = Time.frameCount + 2; current.active = false; }
 		}
+
+		internal static void Cancel() { if (IsOpen) { current.canceled = true; Apply(current.text, true); } }
 
 		internal static bool IsOpen { get { return current != null && current.active; } }
 

@@ -387,6 +387,19 @@ public class RunTests : World
 	}
 
 	[Fact]
+	public void Pause_panel_left_shown_in_the_scene_hides_on_resume()
+	{
+		Lay();
+		var pause = main.sceneUI.pausePanel;
+		pause.gameObject.SetActive(true);
+		Frames(2);
+		Assert.True(pause.isVisable);
+		Tap(pause.backButton);
+		Assert.False(pause.gameObject.activeSelf);
+		NoExceptions();
+	}
+
+	[Fact]
 	public void Water_warning_blinks_and_sounds_below_its_limit_and_app_pause_pauses()
 	{
 		var r = Start();

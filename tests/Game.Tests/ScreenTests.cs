@@ -158,7 +158,7 @@ public class ScreenTests : World
 	}
 
 	[Fact]
-	public void Result_without_a_new_best_keeps_the_record_past_100_shows_no_rank_and_an_empty_comment_sends_nothing()
+	public void Result_without_a_new_best_keeps_the_record_past_100_shows_no_rank_and_a_cancelled_or_empty_comment_sends_nothing()
 	{
 		for (int i = 0; i < 100; i++) Seed(9000 - i, "Leo");
 		var gd = GameData.Instance;
@@ -171,6 +171,14 @@ public class ScreenTests : World
 		Assert.False(r.resultArea.highScoreLabel.gameObject.activeSelf);
 		Assert.False(r.resultArea.crownSprite.gameObject.activeSelf);
 		Assert.Equal(-1, r.rankBar.rank);
+
+		Tap(r.commentButton);
+		Host.SetKeyboardText("hello", false);
+		Frames(2);
+		Host.CancelKeyboard();
+		Frames(5);
+		Assert.False(Mine().fields.ContainsKey("comment"));
+		Assert.False(r.waiting.activeSelf);
 
 		Tap(r.commentButton);
 		Host.SetKeyboardText("", true);
@@ -259,6 +267,19 @@ public class ScreenTests : World
 		Tap(r.startButton);
 		Until(() => Host.lastLevelRequested != null, 100);
 		Assert.Equal("main_scene", Host.lastLevelRequested);
+		NoExceptions();
+	}
+
+	[Fact]
+	public void Rank_list_with_no_entries_takes_drags_both_ways()
+	{
+		var r = RankList();
+		Frames(5);
+		Assert.Equal(0, r.rankList.Count);
+		Assert.False(r.waiting.activeSelf);
+		Drag(new Vector2(400, 200), new Vector2(0, 100));
+		Drag(new Vector2(400, 300), new Vector2(0, -100));
+		Assert.Empty(Shown(r.rankList));
 		NoExceptions();
 	}
 
