@@ -20,6 +20,7 @@ public class MainUI : MonoBehaviour
 	public AboutPanel aboutPanel;
 
 	bool isConfirm;
+	bool isLeaving;
 	ConfirmDialog confirmDialog;
 
 	void Start()
@@ -75,6 +76,12 @@ public class MainUI : MonoBehaviour
 
 	IEnumerator AudioFadeOut(System.Action action)
 	{
+		// Only the first button starts a fade and its scene change.
+		if(isLeaving)
+		{
+			yield break;
+		}
+		isLeaving = true;
 		bgm.Stop();
 		
 		while(bgm.isFading)

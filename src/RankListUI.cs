@@ -53,6 +53,12 @@ public class RankListUI : MonoBehaviour
 
 	void OnLoadComplete(System.Collections.Generic.List<UIRankList.Entry> list, int last, NetData.Response response)
 	{
+		// The screen may be gone by the time the answer comes.
+		if(!this)
+		{
+			return;
+		}
+
 		waiting.SetActive(false);
 
 		if(response.success)

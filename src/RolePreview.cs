@@ -26,7 +26,7 @@ public class RolePreview : MonoBehaviour
 			if(isSelected_ != value)
 			{
 				isSelected_ = value;
-				selSprite.gameObject.SetActive(value);
+				selSprite.gameObject.SetActive(value && isVisable_);
 			}
 		}
 	}

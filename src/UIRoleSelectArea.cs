@@ -121,6 +121,7 @@ public class UIRoleSelectArea : UIElement
 			StartCoroutine(StartRestore());
 		}
 
+		focus_ = center.Value.name;
 		if (onFocus != null) {
 			onFocus(this, new FocusArgs(center.Value.name));
 		}
