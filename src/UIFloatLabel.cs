@@ -130,7 +130,7 @@ public sealed class UIFloatLabel : UINumberLabel
     protected override void UpdateVaildBits()
     {
         // Serialized values skip the setter, so the multiplier is computed on first use here.
-        if (decimalsMul == 0f && decimalsBits != 0)
+        if (decimalsMul == 0f)
         {
             decimalsMul = Mathf.Pow(10, mDecimalsBits);
         }
@@ -144,10 +144,16 @@ public sealed class UIFloatLabel : UINumberLabel
 
         // 存储整数的部分
         int digit = Mathf.FloorToInt(f);
+        int decimals = Mathf.RoundToInt((f - digit) * decimalsMul);
+        // A fraction that rounds up to a whole unit (2.96 at one decimal) carries into the integer part.
+        if (decimals >= decimalsMul)
+        {
+            digit++;
+            decimals = 0;
+        }
         decimalsIndexOfBits = AppendValidBits(digit);
 
         // 存储小数部分
-        int decimals = Mathf.RoundToInt((f - digit) * decimalsMul);
         // Empty means the decimals produced exactly one bit and that bit is zero, as in x.0.
         isEmptyDecimals = AppendValidBits(decimals, true) == 1 && bits[decimalsIndexOfBits] == 0;        
     }

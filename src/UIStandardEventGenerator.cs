@@ -172,14 +172,15 @@ public class UIStandardEventGenerator : UIComponent, UIEventGenerator
 		touchCount = Input.touchCount;
 		for (int n = 0; n < touchCount; n++)
 		{
-			// Per-finger state is indexed by position in Input.touches, not by fingerId, and the
-			// list only grows.
-			if (touches.Count <= n)
+			// Per-finger state is indexed by fingerId, so a finger keeps its own state when an
+			// earlier finger lifts, and the list only grows.
+			Touch touch = Input.GetTouch(n);
+			while (touches.Count <= touch.fingerId)
 			{
 				touches.Add(new TouchData());
 			}
 			currentTouchID = n;
-			ProcessTouchData(n, Input.GetTouch(n), touches[n]);
+			ProcessTouchData(n, touch, touches[touch.fingerId]);
 		}
 	}
 

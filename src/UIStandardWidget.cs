@@ -49,11 +49,17 @@ public abstract class UIStandardWidget : UIWidget, IBatchable, IStaticable
                 mIsBatch = value;
                 if (mIsBatch)
                 {
-                    // Batched widgets draw through the batch, so their own mesh is emptied.
+                    // Batched widgets draw through the batch, so their own mesh is emptied; one not
+                    // yet in a batch joins the nearest one, as at init.
                     UIMesh.Clear(this);
+                    if (mBatch == null)
+                    {
+                        batchDraw = FindBatch();
+                    }
                 }
                 else
                 {
+                    batchDraw = null;
                     mesh.UpdateByAtlas(atlas);
                 }
             }

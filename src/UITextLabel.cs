@@ -26,6 +26,7 @@ public class UITextLabel : UIStandardWidget
                 // Releases the character registration on the old font before switching fonts.
                 if (font_ != null && regKey != null)
                 {
+                    font_.textureRebuildCallback -= new Font.FontTextureRebuildCallback(OnTextureRebuild);
                     font_.UnregisterCharacters(regKey);
                     regKey = null;
                 }
@@ -34,6 +35,7 @@ public class UITextLabel : UIStandardWidget
                 if (font_ != null && !string.IsNullOrEmpty(text) && size != 0)
                 {
                     regKey = font_.RegisterCharacters(text, size, FontStyle.Normal);
+                    font_.textureRebuildCallback += new Font.FontTextureRebuildCallback(OnTextureRebuild);
                 }
                 OnFontChanged();
                 changed = true;
@@ -107,12 +109,14 @@ public class UITextLabel : UIStandardWidget
         }
 		if (regKey != null)
 		{
+			font.textureRebuildCallback -= new Font.FontTextureRebuildCallback(OnTextureRebuild);
 			font.UnregisterCharacters(regKey);
 			regKey = null;
 		}
 		if (!string.IsNullOrEmpty(text) && size != 0)
 		{
 			regKey = font.RegisterCharacters(text, size, FontStyle.Normal);
+			font.textureRebuildCallback += new Font.FontTextureRebuildCallback(OnTextureRebuild);
 		}
     }
         
@@ -141,11 +145,11 @@ public class UITextLabel : UIStandardWidget
     protected override void OnInit()
 	{
         base.OnInit();
-		if (font_ != null && !string.IsNullOrEmpty(text) && size != 0)
+		if (regKey == null && font_ != null && !string.IsNullOrEmpty(text) && size != 0)
 		{
 			regKey = font_.RegisterCharacters(text, size, FontStyle.Normal);
-            // The rebuild callback is attached only when text was registered at init, and detached
-            // only while a regKey exists.
+            // The rebuild callback is attached with each registration and detached with each
+            // unregistration, so it stays on the font while a regKey exists, one made before init too.
             font_.textureRebuildCallback += new Font.FontTextureRebuildCallback(OnTextureRebuild);
 		}
     }

@@ -180,11 +180,50 @@ public class UiTests : World
 		number.number = 7;
 		number.hideHeadZero = true;
 		filled.fillAmount = 0.5f;
+		real.number = 2.96f;	// rounds up to 3.0
 		Frames(1);
 		m = MeshOf(number);
 		Assert.Equal(4, m.vertices.Length);
 		SpriteQuad(m, 0, -12, 16, 12, -16, 512 + 24 * 7, 782, 24, 32);
+		m = MeshOf(real);
+		Assert.Equal(12, m.vertices.Length);
+		SpriteQuad(m, 0, -76, 16, -52, -16, 512 + 72, 782, 24, 32);
+		SpriteQuad(m, 2, -24, 16, 0, -16, 512, 782, 24, 32);
 		SpriteQuad(MeshOf(filled), 0, 0, 0, 128, -24, 256, 822, 128, 24);
+		NoExceptions();
+	}
+
+	[Fact]
+	public void Text_labels_follow_their_font_texture_rebuilds_and_let_go_of_the_font()
+	{
+		UIFont a = NewFont(), b = NewFont();
+		var labels = new UITextLabel[2];
+		for (int i = 0; i < 2; i++) {
+			GameObject go = Inactive("Label" + i);
+			labels[i] = go.AddComponent<UITextLabel>();
+			Set(labels[i], "font_", a);
+			Set(labels[i], "text_", "ab");
+			Set(labels[i], "size_", 20);
+			go.SetActive(true);
+		}
+		Frames(1);
+
+		// Cleared then destroyed, or moved to another font: neither label is still called by font a.
+		labels[0].text = "";
+		Object.Destroy(labels[0].gameObject);
+		labels[1].font = b;
+		Frames(1);
+		Assert.Null(Get(a, "textureRebuildCallback"));
+
+		// Big glyphs grow b's texture, which moves every glyph; the moved label is refilled.
+		var big = Widget<UITextLabel>("Big", UIWidget.Pivot.Center);
+		big.font = b;
+		big.size = 200;
+		big.text = "xyz";
+		Frames(1);
+		CharacterInfo ci;
+		Assert.True(b.font.GetCharacterInfo('a', out ci, 20, FontStyle.Normal));
+		Assert.Equal(new Vector2(ci.uv.xMax, ci.uv.yMax), MeshOf(labels[1]).uv[0]);
 		NoExceptions();
 	}
 
@@ -248,6 +287,23 @@ public class UiTests : World
 		m = DrawCall(batch.transform, "UIAtlas");
 		Assert.Equal(8, m.vertices.Length);
 		SpriteQuad(m, 0, 100, -5, 164, -69, 256, 718, 64, 64);
+
+		// Switched out of batching a widget leaves the batch and draws itself; switched in, it joins its parent's batch.
+		b.isBatch = false;
+		var c = Widget<UISprite>("C", UIWidget.Pivot.TopLeft, batch.transform);
+		c.atlas = atlas;
+		c.spriteName = "White";
+		c.size = new Vector2(8, 8);
+		Frames(1);
+		Assert.Equal(4, DrawCall(batch.transform, "UIAtlas").vertices.Length);
+		SpriteQuad(MeshOf(b), 0, 0, 0, 64, -64, 256, 718, 64, 64);
+		b.isBatch = true;
+		c.isBatch = true;
+		Frames(2);
+		m = DrawCall(batch.transform, "UIAtlas");
+		Assert.Equal(12, m.vertices.Length);
+		SpriteQuad(m, 2, 0, 0, 8, -8, 512, 822, 8, 8);
+		Assert.Null(c.GetComponent<MeshFilter>());
 
 		// A static panel as a scene loads it: its widgets marked static before they wake.
 		var panel = new GameObject("Static");
@@ -437,6 +493,23 @@ public class UiTests : World
 		Frames(1);
 		Assert.Equal(new[] { "enter", "down0", "select", "exit", "dragstart", "drag", "up0", "dragend", "keydown Return", "keyup Return" }, a.log);
 		Assert.Equal(new[] { "dragenter A", "drop A" }, b.log);
+
+		// Two fingers: when the first lifts, the second keeps its own hover and press.
+		a.log.Clear();
+		b.log.Clear();
+		Vector2 onA = new Vector2(300, 240), onB = new Vector2(500, 240);
+		Host.SetTouches(new Touch(0, onA, Vector2.zero, TouchPhase.Began));
+		Frames(1);
+		Host.SetTouches(new Touch(0, onA, Vector2.zero, TouchPhase.Stationary), new Touch(1, onB, Vector2.zero, TouchPhase.Began));
+		Frames(1);
+		Host.SetTouches(new Touch(0, onA, Vector2.zero, TouchPhase.Ended), new Touch(1, onB, Vector2.zero, TouchPhase.Stationary));
+		Frames(1);
+		Host.SetTouches(new Touch(1, onB, Vector2.zero, TouchPhase.Stationary));
+		Frames(1);
+		Host.SetTouches(new Touch(1, onB, Vector2.zero, TouchPhase.Ended));
+		Frames(1);
+		foreach (var p in new[] { a, b })
+			Assert.Equal(new[] { "enter", "down0", "select", "up0", "click0", "exit" }, p.log);
 
 		// Off the device the mouse drives it: hover by position, buttons by GUI events.
 		Host.Reset();
