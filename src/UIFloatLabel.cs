@@ -179,7 +179,7 @@ public sealed class UIFloatLabel : UINumberLabel
         if (hideHeadZero) {
             xdigit = digitValidBits;
         } else {
-            xdigit = digitBits;
+            xdigit = Mathf.Max(digitBits, digitValidBits);
         }
 
         if (hasSign) {
@@ -237,7 +237,7 @@ public sealed class UIFloatLabel : UINumberLabel
         // 整数部分
         d.DrawBits(bits, 0, digitValidBits);
 
-        if (isEmptyDecimals && hideEmptyDecimals) {
+        if (CalcDecimalsLength() == 0) {
             return;
         }
 

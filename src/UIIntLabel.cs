@@ -36,7 +36,7 @@ public sealed class UIIntLabel : UINumberLabel {
 			bit = bits.Count;
 		}
 		else {
-			bit = digitBits;
+			bit = Mathf.Max(digitBits, bits.Count);
 		}
 		if(hasSign) {
 			if(number < 0 || !hidePositiveSign) {

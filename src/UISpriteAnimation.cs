@@ -63,6 +63,7 @@ public class UISpriteAnimation : MonoBehaviour
                 sprite = GetComponent<UISprite>();
             }
             isPlaying = true;
+            isPause = false;
             startTime = Time.time;
             clipLength = CalcClipLength();
             // -1 matches no frame index, so the first Update always assigns spriteName.
@@ -126,6 +127,7 @@ public class UISpriteAnimation : MonoBehaviour
 
 	public void Stop()
 	{
+		isPause = false;
 		if (!isPlaying)
 		{
 			return;

@@ -145,6 +145,7 @@ public class UIStandardEventGenerator : UIComponent, UIEventGenerator
 				// The finger leaves the screen, so hover must end even though no new listener was
 				// hit.
 				td.hoveredListener.OnUIMouseExit(this);
+				td.hoveredListener = null;
 			}
 		    break;
 		case TouchPhase.Stationary:
@@ -158,9 +159,16 @@ public class UIStandardEventGenerator : UIComponent, UIEventGenerator
 			}
 		    break;
 		case TouchPhase.Canceled:
+			// A cancelled touch releases its press without a click and ends its drag without a drop.
+			ProcessMouseUp(ref td.buttonListener, null, 0);
 			if (td.hoveredListener != null)
 			{
 				td.hoveredListener.OnUIMouseExit(this);
+				td.hoveredListener = null;
+			}
+			if (fingerId == 0)
+			{
+				ProcessDragEnd(ref td.hoveredListener, 0);
 			}
 		    break;
 		}

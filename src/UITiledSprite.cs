@@ -67,8 +67,9 @@ public class UITiledSprite : UISprite
         if (fx * fy > 10000)
         {
             Debug.LogWarning("The tiled sprite (" + Pixel2D.UITools.GetHierarchy(gameObject) + ") is too small. Consider using a bigger one.");
-            fx = fx / (fx + fy) * 10000;
-            fy = fy / (fx + fy) * 10000;
+            float k = Mathf.Sqrt(10000 / (fx * fy));
+            fx *= k;
+            fy *= k;
 
             blankX = s.x / fx;
             blankY = s.y / fy;
