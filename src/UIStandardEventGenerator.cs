@@ -145,6 +145,7 @@ public class UIStandardEventGenerator : UIComponent, UIEventGenerator
 				// The finger leaves the screen, so hover must end even though no new listener was
 				// hit.
 				td.hoveredListener.OnUIMouseExit(this);
+				td.hoveredListener = null;
 			}
 		    break;
 		case TouchPhase.Stationary:
@@ -158,9 +159,16 @@ public class UIStandardEventGenerator : UIComponent, UIEventGenerator
 			}
 		    break;
 		case TouchPhase.Canceled:
+			// A cancelled touch releases its press without a click and ends its drag without a drop.
+			ProcessMouseUp(ref td.buttonListener, null, 0);
 			if (td.hoveredListener != null)
 			{
 				td.hoveredListener.OnUIMouseExit(this);
+				td.hoveredListener = null;
+			}
+			if (fingerId == 0)
+			{
+				ProcessDragEnd(ref td.hoveredListener, 0);
 			}
 		    break;
 		}
@@ -172,14 +180,15 @@ public class UIStandardEventGenerator : UIComponent, UIEventGenerator
 		touchCount = Input.touchCount;
 		for (int n = 0; n < touchCount; n++)
 		{
-			// Per-finger state is indexed by position in Input.touches, not by fingerId, and the
-			// list only grows.
-			if (touches.Count <= n)
+			// Per-finger state is indexed by fingerId, so a finger keeps its own state when an
+			// earlier finger lifts, and the list only grows.
+			Touch touch = Input.GetTouch(n);
+			while (touches.Count <= touch.fingerId)
 			{
 				touches.Add(new TouchData());
 			}
 			currentTouchID = n;
-			ProcessTouchData(n, Input.GetTouch(n), touches[n]);
+			ProcessTouchData(n, touch, touches[touch.fingerId]);
 		}
 	}
 
