@@ -33,8 +33,16 @@ public class RankListUI : MonoBehaviour
 		}));
 	}
 
+	bool isLeaving;
+
 	IEnumerator AudioFadeOut(System.Action action)
 	{
+		// Only the first button starts a fade and its scene change.
+		if(isLeaving)
+		{
+			yield break;
+		}
+		isLeaving = true;
 		bgm.Stop();
 		
 		while(bgm.isFading)

@@ -96,8 +96,16 @@ public class ResultUI : MonoBehaviour
 		commentButton.gameObject.SetActive(true);
 	}
 
+	bool isLeaving;
+
 	IEnumerator AudioFadeOut(System.Action action)
 	{
+		// Only the first button starts a fade and its scene change.
+		if(isLeaving)
+		{
+			yield break;
+		}
+		isLeaving = true;
 		bgm.Stop();
 		
 		while(bgm.isFading)

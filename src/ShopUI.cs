@@ -78,12 +78,20 @@ public class ShopUI : MonoBehaviour
         }
     }
     
+    bool isLeaving;
+
     /// <summary>
     /// Waits until the music fade finishes before running the action, so the scene change does not
     /// cut the audio mid-fade.
     /// </summary>
     IEnumerator AudioFadeOut(System.Action action)
     {
+        // A second tap while the music fades starts no second scene change.
+        if(isLeaving)
+        {
+            yield break;
+        }
+        isLeaving = true;
         bgm.Stop();
         while(bgm.isFading)
         {
