@@ -49,13 +49,10 @@ public abstract class UIStandardWidget : UIWidget, IBatchable, IStaticable
                 mIsBatch = value;
                 if (mIsBatch)
                 {
-                    // Batched widgets draw through the batch, so their own mesh is emptied; one not
-                    // yet in a batch joins the nearest one, as at init.
+                    // Batched widgets draw through the batch, so their own mesh is emptied, and join
+                    // the nearest one, as at init.
                     UIMesh.Clear(this);
-                    if (mBatch == null)
-                    {
-                        batchDraw = FindBatch();
-                    }
+                    batchDraw = FindBatch();
                 }
                 else
                 {
