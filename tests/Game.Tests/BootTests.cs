@@ -48,7 +48,7 @@ public class BootTests : World
 		NoExceptions();
 	}
 
-	// ---- J12 Saved data ----
+	// ---- Saved data ----
 
 	// A new process of the game on the same data folder: statics forgotten, Main woken again.
 	void Relaunch()
@@ -124,7 +124,7 @@ public class BootTests : World
 		Assert.Equal(second, GameData.Instance.playerId);
 	}
 
-	// ---- J15 Factory configuration ----
+	// ---- Factory configuration ----
 
 	readonly List<string> appFiles = new List<string>();
 
@@ -234,7 +234,7 @@ public class BootTests : World
 		Assert.Same(Prefab<RoleFactory>("Factorys/RoleFactory"), FactoryManager.Get("RoleFactory"));
 	}
 
-	// ---- J19 Analytics ----
+	// ---- Analytics ----
 
 	class Pointer : UIEventGenerator
 	{
@@ -298,7 +298,7 @@ public class BootTests : World
 		NoExceptions();
 	}
 
-	// ---- J21 Timers ----
+	// ---- Timers ----
 
 	[Fact]
 	public void Timers_delays_and_spin_follow_scaled_or_real_time_as_each_chooses()

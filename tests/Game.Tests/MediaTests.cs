@@ -13,7 +13,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Audio (J17), debug tools (J20) and the effects of J21.
+// Audio, debug tools, animations and fades.
 public class MediaTests : World
 {
 	static AudioClip Clip(string name, float seconds)
@@ -28,7 +28,7 @@ public class MediaTests : World
 		return Resources.FindObjectsOfTypeAll(typeof(AudioSource)).Cast<AudioSource>().ToArray();
 	}
 
-	// ---- J17 Audio ----
+	// ---- Audio ----
 
 	[Fact]
 	public void Bgm_fades_in_and_out_scaled_by_the_background_volume_also_at_time_scale_zero()
@@ -207,7 +207,7 @@ public class MediaTests : World
 		NoExceptions();
 	}
 
-	// ---- J20 Debug tools ----
+	// ---- Debug tools ----
 
 	static float ShownFps()
 	{
@@ -359,7 +359,7 @@ public class MediaTests : World
 		NoExceptions();
 	}
 
-	// ---- J21 effects ----
+	// ---- Animations and fades ----
 
 	[Fact]
 	public void Sprite_animation_steps_numbered_frames_at_its_rate_and_loops()

@@ -87,7 +87,7 @@ public class ScreenTests : World
 
 	static PlayerScore Mine() { return Playtomic.StoredScores.Single(s => s.playername == GameData.Instance.playerId); }
 
-	// ---------------------------------------------------------------- J8 Result
+	// ---------------------------------------------------------------- Result
 
 	static ResultUI Result()
 	{
@@ -193,7 +193,7 @@ public class ScreenTests : World
 		NoExceptions();
 	}
 
-	// ---------------------------------------------------------------- J9 Rank list
+	// ---------------------------------------------------------------- Rank list
 
 	static RankListUI RankList()
 	{
@@ -283,7 +283,7 @@ public class ScreenTests : World
 		NoExceptions();
 	}
 
-	// ---------------------------------------------------------------- J10 Shop
+	// ---------------------------------------------------------------- Shop
 
 	static ShopUI Shop()
 	{
@@ -460,7 +460,7 @@ public class ScreenTests : World
 		NoExceptions();
 	}
 
-	// ---------------------------------------------------------------- J7 Unlock
+	// ---------------------------------------------------------------- Unlock
 
 	// main_scene: the run's systems and its UI, the unlock panel hidden until asked for.
 	static MainScene Run()
@@ -591,7 +591,7 @@ public class ScreenTests : World
 		NoExceptions();
 	}
 
-	// ---------------------------------------------------------------- J18 Billing and device bridges
+	// ---------------------------------------------------------------- Billing and device bridges
 
 	[Fact]
 	public void Billing_bridges_reach_the_java_side_and_answer_through_their_proxies_on_a_later_frame()
