@@ -313,7 +313,7 @@ public class ShopUI : MonoBehaviour
 
             GameConfig.RoleData roleData = GameConfig.GetRoleData(buyRoleName);
             // Reports the price in whole money units, e.g. 600 becomes 6.0.
-            Umeng.GA.Pay((double)(roleData.price / 100.0f), Umeng.GA.PaySource.移动, itemID, 1, 0);
+            Umeng.GA.Pay(roleData.price / 100.0f, Umeng.GA.PaySource.移动, itemID, 1, 0);
 
             // The result may arrive after the player moved focus; buttons change only if the
             // bought role is still shown.

@@ -244,8 +244,7 @@ public sealed class UIFloatLabel : UINumberLabel
         // 小数点
         d.offset.x -= d.interval;
         d.offset.x += dotOffset;
-        // Glyph index 10 is used here for the decimal point, after the digits 0 to 9.
-        d.DrawNumber(10);
+        d.DrawNumber(UINumberAtlas.DotSign);
 
         // 小数部分
         d.offset.x -= d.interval;

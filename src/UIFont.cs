@@ -78,7 +78,7 @@ public class UIFont : MonoBehaviour {
 		float min = info.vert.yMin;
 		// Centres the glyph's height inside the em size. For example, size 20 with yMax 14 and
 		// yMin -2 gives round(14 + (20 - 16) * 0.5) = 16.
-		return Mathf.Round(max + ((float)size - (max - min)) * 0.5f);
+		return Mathf.Round(max + (size - (max - min)) * 0.5f);
 	}
 
 	class RebuildChecker
