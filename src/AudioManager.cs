@@ -205,8 +205,7 @@ public static class AudioManager
         }
 
 		var src = CreateAudioSource();
-		var player = new Player(src, true);
-		return player;
+		return new Player(src, true);
 	}
 
 	static void CleanupManaged()

@@ -39,8 +39,7 @@ public class EgamePay : MonoBehaviour {
 	
 	static AndroidJavaObject GetActivity() {
 		var cls = new AndroidJavaClass ("com.unity3d.player.UnityPlayer");
-		var obj = cls.GetStatic <AndroidJavaObject> ("currentActivity");
-		return obj;
+		return cls.GetStatic <AndroidJavaObject> ("currentActivity");
 	}
 	
 	public static void Init() {

@@ -165,11 +165,11 @@ public class FactoryManager
 		var settings = new XmlReaderSettings();
 		settings.IgnoreWhitespace = true;
 		settings.IgnoreComments = true;
-		using (var rr = XmlReader.Create(new StringReader(str), settings)) {
+		using (var rootReader = XmlReader.Create(new StringReader(str), settings)) {
 			// Only the first Factorys element is read. If there is none, nothing is registered.
-			if (!rr.ReadToFollowing("Factorys")) return;
+			if (!rootReader.ReadToFollowing("Factorys")) return;
 
-			using (var reader = rr.ReadSubtree()) {
+			using (var reader = rootReader.ReadSubtree()) {
 				while (reader.Read()) {
 					if (reader.IsStartElement())
 						ProcessElement(reader.Name, reader);

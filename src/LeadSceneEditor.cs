@@ -8,8 +8,8 @@ public class LeadSceneEditor
     public void Alter(GameObject scene)
     {
         // Find returns null when no "Records" child exists, and the loop below then throws.
-        Transform recordsGO = scene.transform.Find("Records");
-        foreach (Transform t in recordsGO) {
+        Transform records = scene.transform.Find("Records");
+        foreach (Transform t in records) {
             LevelGroupRecord r = t.GetComponent<LevelGroupRecord>();
             if (r != null) {
             	r.typeID = -1;

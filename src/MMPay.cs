@@ -41,7 +41,7 @@ public class MMPay : MonoBehaviour {
 			return;
 		}
 		
-		var go = new GameObject("_EgamePay");
+		var go = new GameObject("_MMPay");
 		go.hideFlags = HideFlags.HideAndDontSave;
 		DontDestroyOnLoad(go);
 		instance = go.AddComponent<MMPay>();
@@ -54,8 +54,7 @@ public class MMPay : MonoBehaviour {
 	
 	static AndroidJavaObject GetActivity() {
 		var cls = new AndroidJavaClass ("com.unity3d.player.UnityPlayer");
-		var obj = cls.GetStatic <AndroidJavaObject> ("currentActivity");
-		return obj;
+		return cls.GetStatic <AndroidJavaObject> ("currentActivity");
 	}
 	
 	void CheckInit(System.Action<bool> cb) {

@@ -104,9 +104,7 @@ public class MainScene : MonoBehaviour {
 	}
 
 	Role CreateRole () {
-		Role role = RoleFactory.Create (gameData.roleName, rolePosition.position, rolePosition.rotation);
-
-		return role;
+		return RoleFactory.Create (gameData.roleName, rolePosition.position, rolePosition.rotation);
 	}
 
 	void Update () {

@@ -56,9 +56,9 @@ public class NetData : MonoBehaviour {
         void OnRelease () {}
 
         class RankListRequest {
-                private Action<List<UIRankList.Entry>, int, NetData.Response> callback;
+                private Action<List<UIRankList.Entry>, int, Response> callback;
 
-                public RankListRequest (Action<List<UIRankList.Entry>, int, NetData.Response> callback) {
+                public RankListRequest (Action<List<UIRankList.Entry>, int, Response> callback) {
                         this.callback = callback;
                 }
 

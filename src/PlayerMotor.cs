@@ -300,10 +300,10 @@ public class PlayerMotor : MonoBehaviour
         }
 
         //根据角色的平台依赖，设置角色对平台运动方向的合成
-        Quaternion activeDelta = activePlatform.rotation * activeLocalRotation;
+        Quaternion newGlobalRotation = activePlatform.rotation * activeLocalRotation;
         // This is the platform's rotation since the last record. Only its yaw is applied to the
         // character.
-        Quaternion deltaRotation = activeDelta * Quaternion.Inverse(activeGlobalRotation);
+        Quaternion deltaRotation = newGlobalRotation * Quaternion.Inverse(activeGlobalRotation);
         
         float yDelta = deltaRotation.eulerAngles.y;
         if (yDelta != 0)
@@ -318,7 +318,7 @@ public class PlayerMotor : MonoBehaviour
         activeGlobalPoint = tr.position + Vector3.up * (controller.center.y - controller.height * 0.5f + controller.radius);
 
         //获取角色的平台依赖
-        activeLocalPoint = activePlatform.InverseTransformPoint(activeGlobalPoint); ;
+        activeLocalPoint = activePlatform.InverseTransformPoint(activeGlobalPoint);
 
         //记录角色的旋转
         activeGlobalRotation = tr.rotation;

@@ -59,7 +59,7 @@ public class RankListUI : MonoBehaviour
 		NetData.Instance.GetRankList(OnLoadComplete);
 	}
 
-	void OnLoadComplete(System.Collections.Generic.List<UIRankList.Entry> list, int last, NetData.Response response)
+	void OnLoadComplete(System.Collections.Generic.List<UIRankList.Entry> list, int lastRank, NetData.Response response)
 	{
 		// The screen may be gone by the time the answer comes.
 		if(!this)
@@ -71,7 +71,7 @@ public class RankListUI : MonoBehaviour
 
 		if(response.success)
 		{
-			rankList.Init(list, last);
+			rankList.Init(list, lastRank);
 		}
 		else
 		{

@@ -63,7 +63,7 @@ public class RolePreview : MonoBehaviour
 	{
 		isVisable_ = value;
 		roleSprite.gameObject.SetActive(value);
-		selSprite.gameObject.SetActive(value ? isSelected : false);
+		selSprite.gameObject.SetActive(value && isSelected);
     }
 	
 	void SetPosition(float value)

@@ -70,9 +70,7 @@ public class SceneManager : MonoBehaviour
     GameObject Create()
     {
         int index = UnityEngine.Random.Range(0, SceneFactory.Length);
-        GameObject scene = SceneFactory.Create(index, Vector3.zero, Quaternion.identity);
-
-        return scene;
+        return SceneFactory.Create(index, Vector3.zero, Quaternion.identity);
     }
 
 	GameObject AlterToLeadScene(GameObject scene)
