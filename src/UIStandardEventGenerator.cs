@@ -94,7 +94,7 @@ public class UIStandardEventGenerator : UIComponent, UIEventGenerator
 		mousePosition = uiCamera.ScreenToUIPoint(touch.position);
 		mouseDelta =  mousePosition - td.lastPosition;
 
-		UIEventListener hoveredListener = GetListenerOnMouse();
+		UIEventListener listenerOnMouse = GetListenerOnMouse();
 
 		int fingerId = touch.fingerId;
 		switch(touch.phase)
@@ -108,7 +108,7 @@ public class UIStandardEventGenerator : UIComponent, UIEventGenerator
 				beganTouchPosition = mousePosition;
 				touchJustStart = true;
 			}
-			ProcessMouseMove(ref td.hoveredListener, hoveredListener);
+			ProcessMouseMove(ref td.hoveredListener, listenerOnMouse);
 			// Uses the listener just stored by ProcessMouseMove, so the press goes to the widget
 			// under the finger as it touches down.
 			ProcessMouseDown(ref td.buttonListener, td.hoveredListener, 0);
@@ -116,7 +116,7 @@ public class UIStandardEventGenerator : UIComponent, UIEventGenerator
 		case TouchPhase.Moved:
 			if (fingerId == 0 && isDrag)
 			{
-				ProcessDragMove(ref td.hoveredListener, hoveredListener);
+				ProcessDragMove(ref td.hoveredListener, listenerOnMouse);
 			}
 			else if (fingerId == 0 && touchJustStart)
 			{
@@ -131,7 +131,7 @@ public class UIStandardEventGenerator : UIComponent, UIEventGenerator
 			}
 			else
 			{
-				ProcessMouseMove(ref td.hoveredListener, hoveredListener);
+				ProcessMouseMove(ref td.hoveredListener, listenerOnMouse);
 			}
 			break;
 		case TouchPhase.Ended:
@@ -151,11 +151,11 @@ public class UIStandardEventGenerator : UIComponent, UIEventGenerator
 		case TouchPhase.Stationary:
 			if (fingerId == 0 && isDrag)
 			{
-				ProcessDragMove(ref td.hoveredListener, hoveredListener);
+				ProcessDragMove(ref td.hoveredListener, listenerOnMouse);
 			}
 			else
 			{
-				ProcessMouseMove(ref td.hoveredListener, hoveredListener);
+				ProcessMouseMove(ref td.hoveredListener, listenerOnMouse);
 			}
 		    break;
 		case TouchPhase.Canceled:
@@ -198,16 +198,16 @@ public class UIStandardEventGenerator : UIComponent, UIEventGenerator
 		mousePosition = uiCamera.ScreenToUIPoint(Input.mousePosition);
 		mouseDelta = mousePosition - lastMousePosition;
 
-		UIEventListener hoveredListener = GetListenerOnMouse();
+		UIEventListener listenerOnMouse = GetListenerOnMouse();
 		if (isDrag)
 		{
 			// Passes the field by ref so drag and hover transitions update the shared mouse hover
 			// state.
-			ProcessDragMove(ref this.hoveredListener, hoveredListener);
+			ProcessDragMove(ref hoveredListener, listenerOnMouse);
 		}
 		else
 		{
-			ProcessMouseMove(ref this.hoveredListener, hoveredListener);
+			ProcessMouseMove(ref hoveredListener, listenerOnMouse);
 		}
 	}
 

@@ -10,7 +10,7 @@ public class UITiledSprite : UISprite
 {
     Vector2 vert0;
     Vector2 vert1;
-    Vector2 codeSize;
+    Vector2 cellSize;
 
     public override void MakePixelPerfect()
     {
@@ -43,7 +43,7 @@ public class UITiledSprite : UISprite
         // Padding of 0.1 on each side of a 20-pixel width gives w = 24 and vert0.x = 2/24.
         vert0 = new Vector2(left / w, -top / h);
         vert1 = new Vector2(1 - right / w, bottom / h - 1);
-        codeSize = new Vector2(w, h);
+        cellSize = new Vector2(w, h);
     }
 
     protected override Vector2 GetPivotOffset()
@@ -55,12 +55,12 @@ public class UITiledSprite : UISprite
     {
         if (sprite == null) return;
 
-        float blankX = codeSize.x;
-        float blankY = codeSize.y;
+        float stepX = cellSize.x;
+        float stepY = cellSize.y;
 
         Vector2 s = size;
-        float fx = s.x / blankX;
-        float fy = s.y / blankY;
+        float fx = s.x / stepX;
+        float fy = s.y / stepY;
 
         // Tiles are capped at about 10000 per fill, and the step between tiles is widened to
         // match.
@@ -71,8 +71,8 @@ public class UITiledSprite : UISprite
             fx *= k;
             fy *= k;
 
-            blankX = s.x / fx;
-            blankY = s.y / fy;
+            stepX = s.x / fx;
+            stepY = s.y / fy;
         }
 
         Vector2 dc = Vector2.zero;
@@ -124,16 +124,16 @@ public class UITiledSprite : UISprite
                 }
 
                 // Fractions become pixels here, before the cell offset is added.
-                p0.Scale(codeSize);
-                p1.Scale(codeSize);
+                p0.Scale(cellSize);
+                p1.Scale(cellSize);
                 p0 += dc;
                 p1 += dc;
 
                 UIWidget.AddRectGeometry(g, p0, p1, uv0, uv1, color);
-                dc.x += blankX;
+                dc.x += stepX;
             }
             dc.x = 0;
-            dc.y -= blankY;
+            dc.y -= stepY;
         }
     }
 }
