@@ -25,8 +25,8 @@ public class UIRoleSelectArea : UIElement
 	/// </summary>
 	private const int length = 5;
 	/// <summary>
-	/// Half the spacing between neighbouring previews; dragging center this far past 0 shifts the
-	/// window by one role.
+	/// The spacing between neighbouring previews; dragging center this far past 0 shifts the window
+	/// by one role.
 	/// </summary>
 	private const float boundary = 0.5f;
 	private string selected_ = string.Empty;
@@ -360,7 +360,7 @@ public class UIRoleSelectArea : UIElement
 	{
 		center.Value.position = pos;
 
-		float delta = 0.5f;
+		float delta = boundary;
 		var j = center.Previous;
 		for (int i = 1; j != head.Previous; ++i) {
 			if (j.Value != null) {

@@ -26,7 +26,7 @@ public class UITextLabel : UIStandardWidget
                 // Releases the character registration on the old font before switching fonts.
                 if (font_ != null && regKey != null)
                 {
-                    font_.textureRebuildCallback -= new Font.FontTextureRebuildCallback(OnTextureRebuild);
+                    font_.textureRebuildCallback -= OnTextureRebuild;
                     font_.UnregisterCharacters(regKey);
                     regKey = null;
                 }
@@ -35,7 +35,7 @@ public class UITextLabel : UIStandardWidget
                 if (font_ != null && !string.IsNullOrEmpty(text) && size != 0)
                 {
                     regKey = font_.RegisterCharacters(text, size, FontStyle.Normal);
-                    font_.textureRebuildCallback += new Font.FontTextureRebuildCallback(OnTextureRebuild);
+                    font_.textureRebuildCallback += OnTextureRebuild;
                 }
                 OnFontChanged();
                 changed = true;
@@ -109,14 +109,14 @@ public class UITextLabel : UIStandardWidget
         }
 		if (regKey != null)
 		{
-			font.textureRebuildCallback -= new Font.FontTextureRebuildCallback(OnTextureRebuild);
+			font.textureRebuildCallback -= OnTextureRebuild;
 			font.UnregisterCharacters(regKey);
 			regKey = null;
 		}
 		if (!string.IsNullOrEmpty(text) && size != 0)
 		{
 			regKey = font.RegisterCharacters(text, size, FontStyle.Normal);
-			font.textureRebuildCallback += new Font.FontTextureRebuildCallback(OnTextureRebuild);
+			font.textureRebuildCallback += OnTextureRebuild;
 		}
     }
         
@@ -150,7 +150,7 @@ public class UITextLabel : UIStandardWidget
 			regKey = font_.RegisterCharacters(text, size, FontStyle.Normal);
             // The rebuild callback is attached with each registration and detached with each
             // unregistration, so it stays on the font while a regKey exists, one made before init too.
-            font_.textureRebuildCallback += new Font.FontTextureRebuildCallback(OnTextureRebuild);
+            font_.textureRebuildCallback += OnTextureRebuild;
 		}
     }
 
@@ -158,7 +158,7 @@ public class UITextLabel : UIStandardWidget
 	{
 		if (font_ != null && regKey != null)
 		{
-			font_.textureRebuildCallback -= new Font.FontTextureRebuildCallback(OnTextureRebuild);
+			font_.textureRebuildCallback -= OnTextureRebuild;
 			font_.UnregisterCharacters(regKey);
 			regKey = null;
 		}

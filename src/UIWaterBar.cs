@@ -3,7 +3,7 @@ using UnityEngine;
 public class UIWaterBar : MonoBehaviour
 {
 	public UIFilledSprite valueSprite;
-	private float water_ = default(float);
+	private float water_;
 	public float water
 	{
 		get {
@@ -20,6 +20,6 @@ public class UIWaterBar : MonoBehaviour
 	{
 		this.water_ = value;
 		// Water runs 0 to 100, mapped to a fill of 0 to 1, so 25 gives 0.25.
-		valueSprite.fillAmount = value / 100f;
+		valueSprite.fillAmount = value / SceneData.DEFAULT_WATER;
 	}
 }

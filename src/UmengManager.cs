@@ -4,7 +4,7 @@ public class UmengManager : MonoBehaviour {
 	bool isPause = true;
 	
 	void Awake() {
-		GameObject.DontDestroyOnLoad(transform.gameObject);
+		GameObject.DontDestroyOnLoad(gameObject);
 		// The session is reported as resumed when this object first wakes.
 		Umeng.Analytics.onResume(Umeng.Analytics.AppKey, Umeng.Analytics.ChannelId);
 	}

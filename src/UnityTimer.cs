@@ -22,13 +22,13 @@ public sealed class UnityTimer
 
 		// Unity's overloaded bool test also treats a destroyed updater as missing, so a new one is
 		// created.
-		if (!(bool)updater) {
+		if (!updater) {
 			CreateUpdater();
 		}
 	}
 
 	static UnityTimer() {
-		if (!(bool)updater) {
+		if (!updater) {
 			CreateUpdater();
 		}
 	}
